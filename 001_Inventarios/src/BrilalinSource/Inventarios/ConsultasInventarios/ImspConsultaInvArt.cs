@@ -1,0 +1,25 @@
+namespace DorreRel
+{
+ public interface ImspConsultaInvArt
+ {
+
+   TmspTiposComunesInventarios.TmspTipoConsultaInventarios TipoConsulta
+   {
+     set;
+     get;
+   }
+
+   int ArticuloId
+   {
+     get;
+     set;
+   }
+
+   TmspTiposComunesInventarios.TmspTipoDatosConsulta TipoDatosConsulta
+   {
+     get;
+     set;
+    }
+
+ }
+}

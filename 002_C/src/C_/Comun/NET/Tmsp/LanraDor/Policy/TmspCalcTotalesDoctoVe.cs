@@ -1,0 +1,7 @@
+namespace LanraDor
+{
+    public interface ImspCalcTotalesDoctoVe
+    {
+        void CalculaTotales(ImspDoctoVe ADoctoVe, bool ASoloLectura);
+    }
+}

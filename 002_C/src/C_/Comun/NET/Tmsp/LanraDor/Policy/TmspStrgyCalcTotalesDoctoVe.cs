@@ -1,0 +1,7 @@
+namespace LanraDor
+{
+    public interface ImspStrgyCalcTotalesDoctoVe
+    {
+        void CalculaTotales(TmspBoDoctoVe ADoctoVe, bool ASoloLectura);
+    }
+}

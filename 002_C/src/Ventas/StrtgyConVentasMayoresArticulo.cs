@@ -1,0 +1,171 @@
+using System;
+using System.Text;
+using BrilalinComun;
+
+namespace LanraDor
+{
+    /// <summary>
+    /// Clase que ejecuta la estrategia para la consulta de las ventas mayores en articulo
+    /// </summary>
+    public class TmspStrtgyConsVentasMayoresArticulo : ImspStrtgyConsVentasMayores
+    {
+        #region Propiedades Inplementacion
+        /// <summary>
+        /// Propiedad que devuelve la llave del registry en donde se guardaran los datos de la
+        /// clase que implemente esta interface cuando se necesite
+        /// </summary>
+        public string LlaveRegistry
+        {
+            get
+            {
+                return "\\" + TmspStrgyVarGlobales.GetInstancia().Sistema + "\\" +
+                  TmspStrgyVarGlobales.GetInstancia().Usuario.Nombre +
+                  "\\Consultas\\VentasMayoresArticulo";
+            }
+        }
+        #endregion
+
+        /// <summary>
+        /// Metodo que ejecuta la logica de presentacion de la consulta de ventas mayores
+        /// </summary>
+        ///<param name="AConsulta">Objeto que contiene los parametros necesarios que determinan la
+        ///consulta que se va ejecutar</param>
+        /// <param name="ASesionBD">Referencia a la sesion de base de datos con la que se van a mandar
+        /// ejecutar los querys</param>
+        public void EjecutarConsulta(TmspConsVentasMayores AConsulta, TmspSesionBD ASesionBD)
+        {
+            if (AConsulta.TipoConsulta !=
+              TmspTiposComunesVentas.TmspTipoConsultaVentas.tpcnsltArticulo)
+            {
+                throw new ApplicationException(
+                  "El tipo de consulta no es el adecuado paraeste persistor.");
+            }
+            AConsulta.TblDesglose = null;
+            AConsulta.TblTotales = null;
+            DateTime FechaActual = TmspInfoServerBd.GetFechaHoraServer();
+            DateTime FechaInicial = FechaActual;
+            DateTime FechaFinal = FechaActual;
+
+
+            switch (AConsulta.TipoFiltroPeriodo)
+            {              
+                case TmspConsVentasMayores.TmspPeriodoConsulta.prdcnsltDia:
+                    FechaInicial = FechaActual;
+                    FechaFinal = FechaActual;
+                    break;
+                case TmspConsVentasMayores.TmspPeriodoConsulta.prdcnsltSemana:
+                    TmspPeriodoDeFechas.GetFechasSemanaActual(ref FechaInicial, ref FechaFinal);
+                    break;
+                case TmspConsVentasMayores.TmspPeriodoConsulta.prdcnsltMes:
+                    TmspPeriodoDeFechas.GetFechasMesActual(ref FechaInicial, ref FechaFinal);
+                    break;
+                case TmspConsVentasMayores.TmspPeriodoConsulta.prdcnsltAnio:
+                    TmspPeriodoDeFechas.GetFechasAnioActual(ref FechaInicial, ref FechaFinal);
+                    break;
+                case TmspConsVentasMayores.TmspPeriodoConsulta.prdcnsltOtro:
+                    FechaInicial = AConsulta.FechaInicial;
+                    FechaFinal = AConsulta.FechaFinal;
+                    break;
+            }
+            AConsulta.FechaInicial = FechaInicial;
+            AConsulta.FechaFinal   = FechaFinal;
+            string TipoVenta = string.Empty;
+            switch (AConsulta.TipoVenta)
+            {
+                case TmspConsVentasMayores.TmspTipoVenta.tpvntNeta:
+                    TipoVenta = "N";
+                    break;
+                case TmspConsVentasMayores.TmspTipoVenta.tpvntBruta:
+                    TipoVenta = "B";
+                    break;              
+            }            
+            string TipoDesglose = string.Empty;
+            switch (AConsulta.TipoDesglose)
+            {
+                case TmspConsVentasMayores.TmspDesgloseConsulta.dsglscnsltGrupoDeLineas:
+                    TipoDesglose = "G";
+                    break;
+                case TmspConsVentasMayores.TmspDesgloseConsulta.dsglscnsltLineaDeArticulos:
+                    TipoDesglose = "L";
+                    break;
+                case TmspConsVentasMayores.TmspDesgloseConsulta.dsglscnsltTipoDeCliente:
+                    TipoDesglose = "T";
+                    break;
+                case TmspConsVentasMayores.TmspDesgloseConsulta.dsglscnsltZonaDeCliente:
+                    TipoDesglose = "Z";
+                    break;
+                case TmspConsVentasMayores.TmspDesgloseConsulta.dsglscnsltAlmacen:
+                    TipoDesglose = "a";
+                    break;
+                case TmspConsVentasMayores.TmspDesgloseConsulta.dsglscnsltArticulo:
+                    TipoDesglose = "A";
+                    break;
+                case TmspConsVentasMayores.TmspDesgloseConsulta.dsglscnsltCliente:
+                    TipoDesglose = "C";
+                    break;
+                case TmspConsVentasMayores.TmspDesgloseConsulta.dsglscnsltVendedor:
+                    TipoDesglose = "V";
+                    break;
+            }
+            string DatosPdV;
+
+            if (AConsulta.IncluirDatosPdV)
+                DatosPdV = "S";
+            else
+                DatosPdV = "N";
+
+            string NombreCampo = "VENTA_IMPORTE_PER1";
+            switch (AConsulta.TipoDatosConsulta)
+            {
+                case TmspTiposComunesVentas.TmspTipoDatosConsulta.tpdtscnsltEnMoneda:
+                    NombreCampo = "VENTA_IMPORTE_PER1";
+                    break;
+                case TmspTiposComunesVentas.TmspTipoDatosConsulta.tpdtscnsltUnidades:
+                    NombreCampo = "VENTA_UNID_PER1";
+                    break;
+            }
+
+            StringBuilder Sqls = new StringBuilder();
+            StringBuilder SqlsTotales = new StringBuilder();
+
+            SqlsTotales.AppendLine("SELECT SUM(");
+            SqlsTotales.AppendLine(NombreCampo);
+            SqlsTotales.AppendLine(") AS CANTIDAD_TOTAL, ");
+            SqlsTotales.AppendLine("0.0 AS CANTIDAD_N_ELEMENTOS, ");
+            SqlsTotales.AppendLine("0.0 AS PERC ");
+            SqlsTotales.AppendLine("FROM VENTA_ART_DESGL_2PER(@V_ARTICULO_ID, 0, @V_FECHA_INI,");
+            SqlsTotales.AppendLine("@V_FECHA_FIN, '01-01-1000' , NULL, ");
+            SqlsTotales.AppendLine("@V_TIPO_VENTA, 'C', @V_INCL_PV)");
+                ASesionBD.SetQuery(SqlsTotales.ToString());
+                ASesionBD.SetQueryParam("V_ARTICULO_ID",(object) AConsulta.ArticuloId);
+                ASesionBD.SetQueryParam("V_FECHA_INI", (object) FechaInicial);
+                ASesionBD.SetQueryParam("V_FECHA_FIN", (object) FechaFinal);
+                ASesionBD.SetQueryParam("V_TIPO_VENTA", (object) TipoVenta);
+                ASesionBD.SetQueryParam("V_INCL_PV", (object) DatosPdV);
+                AConsulta.TblTotales = ASesionBD.EjecutarQueryVista();
+
+            
+            Sqls.AppendLine("SELECT FIRST @MAXIMO NOMBRE, ");
+            Sqls.AppendLine(NombreCampo);
+            Sqls.AppendLine(" AS ");
+            Sqls.AppendLine("VENTA_CANTIDAD, 0.0 AS PERC");
+            Sqls.AppendLine("FROM VENTA_ART_DESGL_2PER(@V_ARTICULO_ID, 0, @V_FECHA_INI,");
+            Sqls.AppendLine("@V_FECHA_FIN, '01-01-1000' , NULL,");
+            Sqls.AppendLine("@V_TIPO_VENTA, @V_TIPO_DESGLOSE, @V_INCL_PV)");
+            Sqls.AppendLine("ORDER BY VENTA_IMPORTE_PER1 DESC ");
+
+            ASesionBD.SetQuery(Sqls.ToString());
+            ASesionBD.SetQueryParam("MAXIMO", (object) AConsulta.NumMaximoElementos);
+            ASesionBD.SetQueryParam("V_ARTICULO_ID", (object) AConsulta.ArticuloId);
+            ASesionBD.SetQueryParam("V_FECHA_INI", (object)FechaInicial);
+            ASesionBD.SetQueryParam("V_FECHA_FIN", (object)FechaFinal);
+            ASesionBD.SetQueryParam("V_TIPO_VENTA", (object)TipoVenta);
+            ASesionBD.SetQueryParam("V_TIPO_DESGLOSE", (object)TipoDesglose);
+            ASesionBD.SetQueryParam("V_INCL_PV", (object)DatosPdV);
+
+            AConsulta.TblDesglose = ASesionBD.EjecutarQueryVista();
+           
+
+        }
+    }
+}

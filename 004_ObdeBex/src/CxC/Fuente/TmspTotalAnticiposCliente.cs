@@ -1,0 +1,11 @@
+namespace ObdeBex
+{
+    public class TmspTotalAnticiposCliente
+    {
+
+        public int IdCliente { get; set; }
+
+        public decimal SaldoAnticipos { get; set; }
+
+    }
+}

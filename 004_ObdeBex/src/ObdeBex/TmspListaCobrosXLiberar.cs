@@ -1,0 +1,36 @@
+using System.Data;
+using BrilalinComun;
+
+namespace ObdeBex
+{
+    public class TmspListaCobrosXLiberar
+    {
+        private readonly TmspPersistorListaCobrosXLiberar FPersistor;
+        private DataTable FCobrosXLiberar;
+
+        public TmspBoCliente Cliente { get; set; }
+        public DataTable CobrosXLiberar
+        {
+            get { return FCobrosXLiberar; }
+        }
+
+        public TmspListaCobrosXLiberar()
+        {
+            FPersistor = new TmspPersistorListaCobrosXLiberar();
+        }
+
+        public void ObtenerCobrosXLiberar()
+        {
+            if (Cliente == null)
+            {
+                throw new TmspException("El cliente no ha sido asignado", 0, "TmspListaCobrosXLiberar");
+            }
+            if (Cliente.EsClienteNuevo)
+            {
+                return;
+            }
+            FCobrosXLiberar = null;
+            FPersistor.ObtenerCobrosXLiberar(Cliente, ref FCobrosXLiberar);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelreRia
+{
+    public partial class TmspPageAcercaDe
+    {
+        protected global::JalreVo.TmspUCAcercaDe usrctrlAcercaDe;
+    }
+}

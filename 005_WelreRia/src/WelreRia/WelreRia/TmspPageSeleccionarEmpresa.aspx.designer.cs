@@ -1,0 +1,7 @@
+namespace WelreRia
+{
+    public partial class TmspPageSeleccionarEmpresa
+    {
+        protected global::JalreVo.TmspUCSeleccionarEmpresa usrctrlSeleccionarEmpresa;
+    }
+}

@@ -1,0 +1,7 @@
+namespace WelreRia
+{
+    public partial class TmspPageSeleccionarSucursal
+    {
+        protected global::JalreVo.TmspUCSeleccionarSucursal usrctrlSeleccionarSucursal;
+    }
+}

@@ -1,0 +1,9 @@
+using System.Web.UI.WebControls;
+
+namespace JalreVo
+{
+   public partial class TmspUCSpinBox
+   {
+      protected TextBox txtbxSpinControl;
+   }
+}
