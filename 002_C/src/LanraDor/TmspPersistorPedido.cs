@@ -1,5 +1,5 @@
 using ApisMicrosip;
-using MspComun;
+using BrilalinComun;
 using ObdeBex;
 using DorreRel;
 using System;

@@ -6,7 +6,7 @@ using System.Web.Security;
 using System.Web.SessionState;
 using System.Runtime.InteropServices;
 using System.Text;
-using MspComun;
+using BrilalinComun;
 using CyteMex;
 
 namespace WelreRia {

@@ -4,7 +4,7 @@ using System.Web.UI;
 using System.Web.UI.WebControls;
 using ObdeBex;
 using CyteMex;
-using MspComun;
+using BrilalinComun;
 using ElteVel;
 using DorreRel;
 using LanraDor;

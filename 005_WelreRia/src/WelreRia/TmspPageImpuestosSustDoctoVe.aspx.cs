@@ -4,7 +4,7 @@ using ObdeBex;
 using System;
 using System.Data;
 using System.Web.UI.WebControls;
-using MspComun;
+using BrilalinComun;
 using JalreVo;
 using System.Text;
 using LanraDor;

@@ -1,4 +1,4 @@
-using MspComun;
+using BrilalinComun;
 using CyteMex;
 using CyteMex.Pages;
 using JalreVo;
@@ -78,7 +78,7 @@ namespace WelreRia {
         /// </summary>
         /// <returns>Returns an particular validations implementation</returns>
         protected override ImspLogin GetValidacionesParticularesLogin() {
-            return new TmspLoginModuloMsp();
+            return new TmspLoginModuloBrilalin();
         }
         # endregion
 

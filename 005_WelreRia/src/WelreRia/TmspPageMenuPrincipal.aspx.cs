@@ -6,7 +6,7 @@ using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using System.Web.UI.HtmlControls;
 using System.Xml.Schema;
-using MspComun;
+using BrilalinComun;
 using LanraDor;
 using CyteMex.Pages;
 using CyteMex;

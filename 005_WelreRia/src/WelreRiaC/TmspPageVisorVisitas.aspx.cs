@@ -4,7 +4,7 @@ using System.Collections.Generic;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using JalreVo;
-using MspComun;
+using BrilalinComun;
 using ElteVel;
 
 namespace WelreRia

@@ -5,7 +5,7 @@ using System.Web.UI.HtmlControls;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
 using JalreVo;
-using MspComun;
+using BrilalinComun;
 using CyteMex.Pages;
 
 namespace WelreRia
@@ -18,7 +18,7 @@ namespace WelreRia
         protected TmspUCReiniciarContrasena usrctrlReiniciarContrasena;
 
         #region Hooks
-        protected override MspComun.ImspVistaReiniciarContrasena GetView()
+        protected override BrilalinComun.ImspVistaReiniciarContrasena GetView()
         {
             return this.usrctrlReiniciarContrasena;
         }

@@ -4,7 +4,7 @@ using System.Web.Services;
 using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Configuration;
-using MspComun;
+using BrilalinComun;
 using System.IO;
 using JalreVo;
 using ElteVel;

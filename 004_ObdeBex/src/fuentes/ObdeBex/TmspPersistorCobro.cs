@@ -4,7 +4,7 @@ using System.Text;
 using System.Data;
 using System.Globalization;
 
-using MspComun;
+using BrilalinComun;
 using ApisMicrosip;
 using System.IO;
 using System.Resources;

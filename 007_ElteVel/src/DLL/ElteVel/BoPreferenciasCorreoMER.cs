@@ -1,6 +1,6 @@
 using System;
 using System.Text;
-using MspComun;
+using BrilalinComun;
 
 namespace ElteVel
 {

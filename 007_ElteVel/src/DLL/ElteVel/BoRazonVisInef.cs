@@ -1,5 +1,5 @@
 using System.Text;
-using MspComun;
+using BrilalinComun;
 
 namespace ElteVel
 {

@@ -9,7 +9,7 @@ using CyteMex;
 using CyteMex.Pages;
 using JalreVo;
 using LanraDor;
-using MspComun;
+using BrilalinComun;
 using ElteVel;
 using System.Web.Script.Serialization;
 

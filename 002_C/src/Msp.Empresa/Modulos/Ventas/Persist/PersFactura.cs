@@ -5,7 +5,7 @@ using System.Data;
 using System.Data.Common;
 using System.Collections.Generic;
 using ApisMicrosip;
-using MspComun;
+using BrilalinComun;
 
 
 namespace LanraDor {

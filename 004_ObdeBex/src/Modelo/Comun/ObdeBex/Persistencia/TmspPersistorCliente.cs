@@ -3,8 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Text;
 using System.Data;
-using MspComun;
-using TmspTransactionType = MspComun.TmspCommon.TmspTransactionType;
+using BrilalinComun;
+using TmspTransactionType = BrilalinComun.TmspCommon.TmspTransactionType;
 
 namespace ObdeBex
 {

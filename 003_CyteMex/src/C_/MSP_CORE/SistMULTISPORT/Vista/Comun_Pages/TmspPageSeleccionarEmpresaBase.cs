@@ -1,4 +1,4 @@
-using MspComun;
+using BrilalinComun;
 using JalreVo;
 using System;
 using System.Configuration;

@@ -1,4 +1,4 @@
-using MspComun;
+using BrilalinComun;
 using JalreVo;
 using JalreVo.Functions.Common;
 using System;

@@ -6,7 +6,7 @@ namespace LanraDor
     using System.Linq;
     using System.Text;
     using ObdeBex;
-    using MspComun;
+    using BrilalinComun;
 
 
     /// <summary>

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Text;
 using System.Data.Common;
-using MspComun;
+using BrilalinComun;
 
 namespace LanraDor
 {

@@ -1,4 +1,4 @@
-using MspComun;
+using BrilalinComun;
 using System.Collections.Generic;
 using System.Text;
 

@@ -1,7 +1,7 @@
 using System;
 using System.Data;
 using System.Text;
-using MspComun;
+using BrilalinComun;
 
 namespace LanraDor
 {

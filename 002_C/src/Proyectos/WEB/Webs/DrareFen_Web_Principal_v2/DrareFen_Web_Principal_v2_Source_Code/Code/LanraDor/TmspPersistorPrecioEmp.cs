@@ -1,6 +1,6 @@
 using System.Text;
 using System.Data.Common;
-using MspComun;
+using BrilalinComun;
 
 namespace LanraDor
 {

@@ -3,7 +3,7 @@ namespace LanraDor
     using System.Linq;
     using System.Text;
 
-    using MspComun;
+    using BrilalinComun;
 
     public class TmspStrgyRedaccionErroresFactura : ImspStrgyDoctoRedaccionErrores
     {

@@ -4,7 +4,7 @@ namespace LanraDor
     using System.Data;
     using System.Xml.Serialization;
 
-    using MspComun;
+    using BrilalinComun;
 
     [Serializable]
     public class TmspConsVentasPorPeriodo : ImspConsulta, ImspConsultaVentasArtCli

@@ -3,7 +3,7 @@ namespace LanraDor
     using System;
     using System.Collections.Generic;
 
-    using MspComun;
+    using BrilalinComun;
     using DorreRel;
 
     public class TmspPrecioArticulo

@@ -2,7 +2,7 @@ namespace LanraDor
 {
     using System.Collections.Generic;
 
-    using MspComun;
+    using BrilalinComun;
 
     public class TmspRazonesSuspensionArticulo
     {

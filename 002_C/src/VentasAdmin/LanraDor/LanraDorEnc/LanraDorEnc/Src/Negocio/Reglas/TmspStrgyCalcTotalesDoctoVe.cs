@@ -1,6 +1,6 @@
 namespace LanraDor
 {
-    using MspComun;
+    using BrilalinComun;
 
     public class TmspStrgyCalcTotalesDoctoVe : ImspStrgyCalcTotalesDoctoVe
     {

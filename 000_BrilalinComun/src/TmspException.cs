@@ -1,0 +1,56 @@
+using System;
+
+namespace BrilalinComun
+{
+    /// <summary>
+    /// Excepción del marco: mensaje funcional, código de error y referencia (clase u operación de origen).
+    /// </summary>
+    public class TmspException : ApplicationException
+    {
+        public int CodigoError { get; set; }
+        public string Referencia { get; set; }
+        public string MessageBrilalin { get; set; }
+
+        //Mismo mensaje bajo el nombre anterior del marco
+        public string MessageMsp
+        {
+            get { return MessageBrilalin; }
+            set { MessageBrilalin = value; }
+        }
+
+        public override string Message
+        {
+            get { return MessageBrilalin; }
+        }
+
+        public TmspException(string AMensaje) : this(AMensaje, 0, string.Empty)
+        {
+        }
+
+        public TmspException(string AMensaje, int ACodigoError) : this(AMensaje, ACodigoError, string.Empty)
+        {
+        }
+
+        public TmspException(int ACodigoError, string AReferencia) : this(string.Empty, ACodigoError, AReferencia)
+        {
+        }
+
+        public TmspException(string AMensaje, int ACodigoError, string AReferencia) : base(AMensaje)
+        {
+            MessageBrilalin = AMensaje;
+            CodigoError = ACodigoError;
+            Referencia = AReferencia;
+        }
+    }
+
+    /// <summary>
+    /// Error de la base de datos, levantado por TmspSesionBD.
+    /// </summary>
+    public class TmspExceptionBaseDatos : TmspException
+    {
+        public TmspExceptionBaseDatos(string AMensaje, int ACodigoError, string AReferencia)
+            : base(AMensaje, ACodigoError, AReferencia)
+        {
+        }
+    }
+}
