@@ -27,7 +27,8 @@ if [ -n "$FALTAN" ]; then
 fi
 
 # Servidor Firebird
-if ! pgrep -x firebird >/dev/null; then /etc/init.d/firebird3.0 start; sleep 2; fi
+FIREBIRD_INICIADO=""
+if ! pgrep -x firebird >/dev/null; then /etc/init.d/firebird3.0 start; sleep 2; FIREBIRD_INICIADO=1; fi
 . /etc/firebird/3.0/SYSDBA.password
 isql() { isql-fb -q -user SYSDBA -password "$ISC_PASSWORD" "$@"; }
 
@@ -106,11 +107,15 @@ detener() {
   [ -f "$T/fcgi.pid" ] && kill "$(cat "$T/fcgi.pid")" 2>/dev/null || true
   rm -f "$T/nginx.pid" "$T/fcgi.pid"
 }
+terminar() {
+  detener
+  [ -z "$FIREBIRD_INICIADO" ] || /etc/init.d/firebird3.0 stop >/dev/null 2>&1 || true
+}
 detener
 LD_LIBRARY_PATH="$WEB/bin" fastcgi-mono-server4 /applications=/:"$WEB" /socket=tcp:127.0.0.1:$PUERTO_FCGI > "$T/fcgi.log" 2>&1 &
 echo $! > "$T/fcgi.pid"
 nginx -c "$T/nginx.conf"
-trap detener EXIT
+trap terminar EXIT
 
 # Espera a que el sitio responda
 for i in $(seq 1 60); do

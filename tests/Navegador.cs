@@ -1,0 +1,83 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Text.RegularExpressions;
+using System.Web;
+
+namespace WelreRia.Tests
+{
+    /// <summary>
+    /// Cliente HTTP que usa el sitio como un navegador: conserva las cookies y envía de regreso
+    /// los campos ocultos de la página junto con los valores de los controles.
+    /// </summary>
+    public class Navegador
+    {
+        public static readonly string Sitio = Environment.GetEnvironmentVariable("SITIO") ?? "http://127.0.0.1:8081/";
+        public const string Contrasena = "zennerex";
+        private const string PrefijoContenido = "ctl00$ContentPlaceHolder1$";
+
+        private readonly HttpClient FCliente;
+        public string Html { get; private set; }
+        public Uri Url { get; private set; }
+
+        public Navegador()
+        {
+            HttpClientHandler lManejador = new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = true };
+            FCliente = new HttpClient(lManejador);
+            FCliente.DefaultRequestHeaders.Add("User-Agent", "Mozilla/5.0 (X11; Linux x86_64; rv:120.0) Gecko/20100101 Firefox/120.0");
+        }
+
+        public string Pagina
+        {
+            get { return Url.Segments.Last(); }
+        }
+
+        //Texto visible, sin etiquetas
+        public string Texto
+        {
+            get { return HttpUtility.HtmlDecode(Regex.Replace(Regex.Replace(Html, "<script.*?</script>", " ", RegexOptions.Singleline), "<[^>]+>", " ")); }
+        }
+
+        public void Abrir(string APagina)
+        {
+            Leer(FCliente.GetAsync(Sitio + APagina).Result);
+        }
+
+        //Envía el formulario de la página actual: campos ocultos y los valores dados (nombres dentro del contenido)
+        public void Enviar(params string[] ANombresYValores)
+        {
+            Dictionary<string, string> lCampos = new Dictionary<string, string>();
+            foreach (Match lCampo in Regex.Matches(Html, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
+                lCampos[lCampo.Groups[1].Value] = HttpUtility.HtmlDecode(lCampo.Groups[2].Value);
+            for (int i = 0; i < ANombresYValores.Length; i += 2)
+                lCampos[PrefijoContenido + ANombresYValores[i]] = ANombresYValores[i + 1];
+            string lAccion = Regex.Match(Html, "<form method=\"post\" action=\"([^\"]*)\"").Groups[1].Value;
+            Uri lDestino = new Uri(Url, HttpUtility.HtmlDecode(lAccion));
+            Leer(FCliente.PostAsync(lDestino, new FormUrlEncodedContent(lCampos)).Result);
+        }
+
+        //Valor (value) de la opción con el texto dado en una lista
+        public string ValorOpcion(string ATexto)
+        {
+            Match lOpcion = Regex.Match(Html, "<option (?:selected=\"selected\" )?value=\"([^\"]*)\">" + Regex.Escape(ATexto) + "</option>");
+            Xunit.Assert.True(lOpcion.Success, "No está la opción " + ATexto);
+            return lOpcion.Groups[1].Value;
+        }
+
+        public void IniciarSesion(string AUsuario, string AContrasena)
+        {
+            Abrir("TmspPageLogin.aspx");
+            Enviar("usrctrlLogin$txtbxUsuario", AUsuario, "usrctrlLogin$txtbxContrasena", AContrasena,
+                "usrctrlLogin$JSHabilitado", "1", "usrctrlLogin$btnAceptar", "Aceptar");
+        }
+
+        private void Leer(HttpResponseMessage ARespuesta)
+        {
+            Url = ARespuesta.RequestMessage.RequestUri;
+            Html = Encoding.UTF8.GetString(ARespuesta.Content.ReadAsByteArrayAsync().Result);
+        }
+    }
+}
