@@ -1,3 +1,4 @@
 /* Empresa Vacia: sin sucursales ni agentes; sólo el acceso de AGENTE2. */
+INSERT INTO MONEDAS (MONEDA_ID, NOMBRE, SIMBOLO, ES_MONEDA_LOCAL, CLAVE_FISCAL) VALUES (1, 'Peso', '$', 'S', 'MXN');
 GRANT USUARIO_ZENNEREX TO AGENTE2;
 COMMIT;

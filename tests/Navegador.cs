@@ -35,10 +35,14 @@ namespace WelreRia.Tests
             get { return Url.Segments.Last(); }
         }
 
-        //Texto visible, sin etiquetas
+        //Texto visible, sin etiquetas y con un solo espacio entre palabras
         public string Texto
         {
-            get { return HttpUtility.HtmlDecode(Regex.Replace(Regex.Replace(Html, "<script.*?</script>", " ", RegexOptions.Singleline), "<[^>]+>", " ")); }
+            get
+            {
+                string lTexto = Regex.Replace(Regex.Replace(Html, "<script.*?</script>", " ", RegexOptions.Singleline), "<[^>]+>", " ");
+                return Regex.Replace(HttpUtility.HtmlDecode(lTexto), @"\s+", " ");
+            }
         }
 
         public void Abrir(string APagina)
@@ -49,14 +53,33 @@ namespace WelreRia.Tests
         //Envía el formulario de la página actual: campos ocultos y los valores dados (nombres dentro del contenido)
         public void Enviar(params string[] ANombresYValores)
         {
+            Dictionary<string, string> lCampos = CamposOcultos();
+            for (int i = 0; i < ANombresYValores.Length; i += 2)
+                lCampos[PrefijoContenido + ANombresYValores[i]] = ANombresYValores[i + 1];
+            EnviarFormulario(lCampos);
+        }
+
+        //Pulsa un LinkButton: envía el formulario con __EVENTTARGET (nombre completo del control)
+        public void Pulsar(string ANombreCompleto)
+        {
+            Dictionary<string, string> lCampos = CamposOcultos();
+            lCampos["__EVENTTARGET"] = ANombreCompleto;
+            lCampos["__EVENTARGUMENT"] = string.Empty;
+            EnviarFormulario(lCampos);
+        }
+
+        private Dictionary<string, string> CamposOcultos()
+        {
             Dictionary<string, string> lCampos = new Dictionary<string, string>();
             foreach (Match lCampo in Regex.Matches(Html, "<input type=\"hidden\" name=\"([^\"]+)\" id=\"[^\"]*\" value=\"([^\"]*)\""))
                 lCampos[lCampo.Groups[1].Value] = HttpUtility.HtmlDecode(lCampo.Groups[2].Value);
-            for (int i = 0; i < ANombresYValores.Length; i += 2)
-                lCampos[PrefijoContenido + ANombresYValores[i]] = ANombresYValores[i + 1];
+            return lCampos;
+        }
+
+        private void EnviarFormulario(Dictionary<string, string> ACampos)
+        {
             string lAccion = Regex.Match(Html, "<form method=\"post\" action=\"([^\"]*)\"").Groups[1].Value;
-            Uri lDestino = new Uri(Url, HttpUtility.HtmlDecode(lAccion));
-            Leer(FCliente.PostAsync(lDestino, new FormUrlEncodedContent(lCampos)).Result);
+            Leer(FCliente.PostAsync(new Uri(Url, HttpUtility.HtmlDecode(lAccion)), new FormUrlEncodedContent(ACampos)).Result);
         }
 
         //Valor (value) de la opción con el texto dado en una lista

@@ -36,11 +36,25 @@ namespace WelreRia.Tests
         {
             Navegador lNav = new Navegador();
             lNav.IniciarSesion("agente1", Navegador.Contrasena);
-            Assert.DoesNotContain("TmspPageSeleccionar", lNav.Url.ToString());
-
-            lNav.Abrir("TmspPageAcercaDe.aspx");
-            Assert.Equal("TmspPageAcercaDe.aspx", lNav.Pagina);
+            Assert.Equal("TmspPageMenuPrincipal.aspx", lNav.Pagina);
+            Assert.Contains("Empresa: Demo", lNav.Texto);
             Assert.Contains("AGENTE1", lNav.Texto);
+        }
+
+        [Fact]
+        public void MenuPrincipal_AcercaDeRegresaYSalirCierraLaSesion()
+        {
+            Navegador lNav = new Navegador();
+            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
+            lNav.Pulsar("ctl00$lnkbtnAcercaDe");
+            Assert.Equal("TmspPageAcercaDe.aspx", lNav.Pagina);
+            lNav.Pulsar("ctl00$lnkbtnNav");
+            Assert.Equal("TmspPageMenuPrincipal.aspx", lNav.Pagina);
+
+            lNav.Pulsar("ctl00$lnkbtnNav");
+            Assert.Equal("TmspPageLogin.aspx", lNav.Pagina);
+            lNav.Abrir("TmspPageMenuPrincipal.aspx");
+            Assert.Equal("TmspPageLogin.aspx", lNav.Pagina);
         }
 
         [Fact]
@@ -67,17 +81,14 @@ namespace WelreRia.Tests
             lNav.Enviar("usrctrlReiniciarContrasena$txtbxContrasena", "Nueva2026",
                 "usrctrlReiniciarContrasena$txtbxConfirmacionContrasena", "Nueva2026",
                 "usrctrlReiniciarContrasena$btnAceptarCambioContrasena", "Aceptar");
-            lNav.Abrir("TmspPageAcercaDe.aspx");
-            Assert.Equal("TmspPageAcercaDe.aspx", lNav.Pagina);
+            Assert.Equal("TmspPageMenuPrincipal.aspx", lNav.Pagina);
 
             //La contraseña anterior ya no sirve y la nueva no vuelve a pedir cambio
             Navegador lOtro = new Navegador();
             lOtro.IniciarSesion("NUEVO", Navegador.Contrasena);
             Assert.Contains("El usuario o la contraseña no son correctos.", lOtro.Texto);
             lOtro.IniciarSesion("NUEVO", "Nueva2026");
-            Assert.NotEqual("TmspPageReiniciarContrasena.aspx", lOtro.Pagina);
-            lOtro.Abrir("TmspPageAcercaDe.aspx");
-            Assert.Equal("TmspPageAcercaDe.aspx", lOtro.Pagina);
+            Assert.Equal("TmspPageMenuPrincipal.aspx", lOtro.Pagina);
         }
 
         [Fact]
@@ -95,9 +106,8 @@ namespace WelreRia.Tests
 
             lNav.Enviar("usrctrlSeleccionarSucursal$lstbxSucursal", lNav.ValorOpcion("Norte"),
                 "usrctrlSeleccionarSucursal$btnAceptarSucursal", "Aceptar");
-            lNav.Abrir("TmspPageAcercaDe.aspx");
-            Assert.Equal("TmspPageAcercaDe.aspx", lNav.Pagina);
-            Assert.Contains("Demo", lNav.Html);
+            Assert.Equal("TmspPageMenuPrincipal.aspx", lNav.Pagina);
+            Assert.Contains("Empresa: Demo", lNav.Texto);
         }
 
         [Fact]

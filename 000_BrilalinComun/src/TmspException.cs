@@ -53,4 +53,52 @@ namespace BrilalinComun
         {
         }
     }
+
+    /// <summary>
+    /// Violación de una regla de negocio; el código es el de la regla.
+    /// </summary>
+    public class TmspExceptionReglaNegocio : TmspException
+    {
+        //Reglas de los cobros
+        public enum TmspEnumReglasDeNegocios
+        {
+            rnRegCobroClienteNoIndicado = 300,
+            rnRegCobroConceptoNoIndicado,
+            rnRegCobroFechaNoIndicada,
+            rnRegCobroFechaFueraPeriodo,
+            rnRegCobroFormaCobroNoIndicada,
+            rnRegCobroReferenciaNoIndicada,
+            rnRegCobroFechaAplicacionNoIndicada,
+            rnRegCobroFechaAplicacionAnterior,
+            rnRegCobroTipoCambioNoIndicado,
+            rnRegCobroNoHayPartidasPorAcreditar,
+            rnRegCobroNoHaySaldoPorAcreditar,
+            rnRegCobroConImporteSinAcreditar,
+            rnRegCobroCuentaBancariaIndicada,
+            rnRegCobrNumCtaBancariaIgual,
+            rnRegErrNoSePuedeCancelarCobroCFDI,
+            rnRegErrNoSePuedeCancelarCobroPendiente
+        }
+
+        public TmspExceptionReglaNegocio(int ACodigoError, string AReferencia) : base(string.Empty, ACodigoError, AReferencia)
+        {
+        }
+
+        public TmspExceptionReglaNegocio(string AMensaje, int ACodigoError, string AReferencia) : base(AMensaje, ACodigoError, AReferencia)
+        {
+        }
+    }
+
+    /// <summary>
+    /// Redacta el mensaje de un error de base de datos con la descripción del objeto de negocio.
+    /// </summary>
+    public static class TmspExceptionBaseDatosDescripcion
+    {
+        public static void AsignarMensajeDeExcepcion(TmspExceptionBaseDatos AException, TmspObjetoDeNegocio AObjeto, string AOperacion)
+        {
+            AException.MessageBrilalin = "No fue posible " + AOperacion + " " +
+                AObjeto.GetDescripcion(true, TmspCommon.TmspTipoArticuloType.MasculinoS, TmspCommon.TmspCardinalityType.Unaria) +
+                ". " + AException.MessageBrilalin;
+        }
+    }
 }

@@ -1,3 +1,6 @@
+using System.Globalization;
+using System.Text;
+
 namespace BrilalinComun
 {
     /// <summary>
@@ -9,6 +12,21 @@ namespace BrilalinComun
         public static bool EsRutaUnix(string ARuta)
         {
             return !string.IsNullOrEmpty(ARuta) && ARuta.Trim().StartsWith("/");
+        }
+
+        //Quita acentos y caracteres fuera de ASCII (tickets de texto)
+        public static string GetTextoSoloAscii(string ATexto)
+        {
+            if (string.IsNullOrEmpty(ATexto))
+                return string.Empty;
+            StringBuilder lSb = new StringBuilder();
+            foreach (char lCaracter in ATexto.Normalize(NormalizationForm.FormD))
+            {
+                if (CharUnicodeInfo.GetUnicodeCategory(lCaracter) == UnicodeCategory.NonSpacingMark)
+                    continue;
+                lSb.Append(lCaracter < 128 ? lCaracter : '?');
+            }
+            return lSb.ToString();
         }
     }
 }

@@ -718,7 +718,7 @@ namespace ObdeBex
           TipoImpte = Cargo.TipoImpte,
           Cobro = new TmspBoCobro(Cliente) { Fecha = Cargo.Cobro.Fecha }
         };
-        if (PrefCc.EmitirCfdiCobros != TmspBoPreferenciasCc.TipoCfdiCobro.tpcfdncNinguno)
+        if (PrefCc.EmitirCfdiCobros != TmspBoPreferenciasCc.TmspEmitirCfdiDeLosCobros.mtrDesactivado)
         {
           Partida.PctjeDsctoPpagCargo = Cargo.PctjeDsctoPpagCargo;
         }

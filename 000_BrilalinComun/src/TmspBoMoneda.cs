@@ -1,0 +1,85 @@
+using System;
+using System.Data;
+
+namespace BrilalinComun
+{
+    /// <summary>
+    /// Moneda (tabla MONEDAS) con sus tipos de cambio (HISTORIA_CAMBIARIA).
+    /// </summary>
+    [Serializable]
+    public class TmspBoMoneda : TmspObjetoDeNegocio
+    {
+        public string Nombre { get; set; }
+        public string Simbolo { get; set; }
+        public bool EsMonedaLocal { get; set; }
+
+        public TmspBoMoneda() : this("Empresa")
+        {
+        }
+
+        public TmspBoMoneda(string ANombreSesion)
+        {
+            FDescripcionSingular = "moneda";
+            FDescripcionPlural = "monedas";
+            FGenero = TmspCommon.TmspNaturalezaType.Femenino;
+            Persistor = new TmspPersistorMoneda(this, ANombreSesion);
+        }
+
+        public TmspBoMoneda(TmspSesionBD ASesion) : this(ASesion.Nombre)
+        {
+        }
+
+        //Tipo de cambio vigente a la fecha; la moneda local vale 1
+        public decimal GetTipoCambio(DateTime AFecha)
+        {
+            if (EsMonedaLocal)
+                return 1;
+            return ((TmspPersistorMoneda)Persistor).GetTipoCambio(AFecha);
+        }
+    }
+
+    /// <summary>
+    /// Persistor de monedas.
+    /// </summary>
+    public class TmspPersistorMoneda : TmspPersistor
+    {
+        private readonly TmspBoMoneda FBoMoneda;
+
+        public TmspPersistorMoneda(TmspBoMoneda AMoneda) : this(AMoneda, "Empresa")
+        {
+        }
+
+        public TmspPersistorMoneda(TmspBoMoneda AMoneda, string ANombreSesion)
+        {
+            FBoMoneda = AMoneda;
+            SetSesion(ANombreSesion);
+        }
+
+        public override void Recuperar(int AId)
+        {
+            FSesionBD.SetQuery("SELECT MONEDA_ID, NOMBRE, SIMBOLO, ES_MONEDA_LOCAL FROM MONEDAS WHERE MONEDA_ID = @MONEDA_ID");
+            FSesionBD.SetQueryParamAsId("MONEDA_ID", AId);
+            DataTable lTabla = FSesionBD.EjecutarQueryVista();
+            if (lTabla.Rows.Count == 0)
+                throw new TmspException("No existe la moneda " + AId + ".", 1, "TmspPersistorMoneda");
+            DataRow lRow = lTabla.Rows[0];
+            FBoMoneda.Id = AId;
+            FBoMoneda.Nombre = lRow["NOMBRE"].ToString();
+            FBoMoneda.Simbolo = lRow["SIMBOLO"].ToString();
+            FBoMoneda.EsMonedaLocal = TmspOpcion.OpcStrToBool(lRow["ES_MONEDA_LOCAL"].ToString());
+            FBoMoneda.EsNuevo = false;
+            FBoMoneda.EsModificado = false;
+        }
+
+        public decimal GetTipoCambio(DateTime AFecha)
+        {
+            FSesionBD.SetQuery("SELECT FIRST 1 TIPO_CAMBIO FROM HISTORIA_CAMBIARIA WHERE MONEDA_ID = @MONEDA_ID AND FECHA <= @FECHA ORDER BY FECHA DESC");
+            FSesionBD.SetQueryParamAsId("MONEDA_ID", FBoMoneda.Id);
+            FSesionBD.SetQueryParam("FECHA", AFecha.Date);
+            DataTable lTabla = FSesionBD.EjecutarQueryVista();
+            if (lTabla.Rows.Count == 0)
+                throw new TmspException("La moneda " + FBoMoneda.Nombre + " no tiene tipo de cambio al " + AFecha.ToString("dd/MM/yyyy") + ".", 0, "TmspPersistorMoneda");
+            return Convert.ToDecimal(lTabla.Rows[0][0]);
+        }
+    }
+}

@@ -1,0 +1,12 @@
+namespace ObdeBex
+{
+    /// <summary>
+    /// Emisión de CFDI de los cobros; mismo orden que TmspBoPreferenciasCc.TmspEmitirCfdiDeLosCobros.
+    /// </summary>
+    public enum TmspTipoEmisionCfdiCobros
+    {
+        TmspEmitirConCfdi,
+        TmspEmitirSinCfdi,
+        TmspNoDefinido
+    }
+}
