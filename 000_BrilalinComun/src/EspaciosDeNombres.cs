@@ -6,3 +6,7 @@ namespace BrilalinComun.Bd
 namespace BrilalinComun.Mensajes
 {
 }
+
+namespace JalreVo.Functions.Common
+{
+}

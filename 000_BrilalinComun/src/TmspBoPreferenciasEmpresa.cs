@@ -28,6 +28,11 @@ namespace BrilalinComun
         public int ClienteNuevoId { get; set; }
         public bool PermitirCapturarPedidos { get; set; }
         public bool PermitirCapturarCobros { get; set; }
+        public bool PermitirVenderAClientesNuevos { get; set; }
+        public string SeriePedidos { get; set; }
+        public bool ComprometerUnidadesEnPedidos { get; set; }
+        public bool AceptarPedidosParciales { get; set; }
+        public bool AceptarPartidasParciales { get; set; }
 
         public TmspBoPreferenciasEmpresa() : this("Empresa")
         {
@@ -46,13 +51,27 @@ namespace BrilalinComun
             Persistor = new TmspPersistorPreferenciasEmpresa(this, ASesion);
         }
 
-        //El concepto de cobros es el del agente conectado, si tiene uno
-        public void SetConceptoCobro()
+        private TmspBoAgente AgenteConectado()
         {
             TmspBoAgente lAgente = new TmspBoAgente();
             lAgente.RecuperarPorUsuarioBrilalin(TmspStrgyVarGlobales.GetInstancia().Usuario.Nombre, false);
+            return lAgente;
+        }
+
+        //El concepto de cobros es el del agente conectado, si tiene uno
+        public void SetConceptoCobro()
+        {
+            TmspBoAgente lAgente = AgenteConectado();
             if (lAgente.ConceptoId > 0)
                 ConceptoCobroId = lAgente.ConceptoId;
+        }
+
+        //La serie de pedidos es la del agente conectado, si tiene una
+        public void SetSeriePedidos()
+        {
+            TmspBoAgente lAgente = AgenteConectado();
+            if (!string.IsNullOrEmpty(lAgente.SeriePedidos))
+                SeriePedidos = lAgente.SeriePedidos;
         }
     }
 
@@ -88,6 +107,11 @@ namespace BrilalinComun
             FBoPreferencias.ClienteNuevoId = TmspOpcion.OpcStrToInt(Leer("CLIENTE_NUEVO_ID"));
             FBoPreferencias.PermitirCapturarPedidos = TmspOpcion.OpcStrToBool(Leer("PERMITIR_CAPTURAR_PEDIDOS"));
             FBoPreferencias.PermitirCapturarCobros = TmspOpcion.OpcStrToBool(Leer("PERMITIR_CAPTURAR_COBROS"));
+            FBoPreferencias.PermitirVenderAClientesNuevos = TmspOpcion.OpcStrToBool(Leer("PERMITIR_VENDER_CLIENTES_NUEVOS"));
+            FBoPreferencias.SeriePedidos = Leer("SERIE_PEDIDOS");
+            FBoPreferencias.ComprometerUnidadesEnPedidos = TmspOpcion.OpcStrToBool(Leer("COMPROMETER_UNIDADES_PEDIDOS"));
+            FBoPreferencias.AceptarPedidosParciales = TmspOpcion.OpcStrToBool(Leer("ACEPTAR_PEDIDOS_PARCIALES"));
+            FBoPreferencias.AceptarPartidasParciales = TmspOpcion.OpcStrToBool(Leer("ACEPTAR_PARTIDAS_PARCIALES"));
             FBoPreferencias.EsNuevo = false;
             FBoPreferencias.EsModificado = false;
         }

@@ -21,5 +21,16 @@ namespace BrilalinComun
                 throw new TmspException("No está definida la moneda local.", 0, "TmspPersistorMisc.GetMonedaLocalId");
             return Convert.ToInt32(lTabla.Rows[0][0]);
         }
+
+        //Descuento máximo del artículo (ARTICULOS.PCTJE_DSCTO_MAX); sin máximo es 100
+        public decimal GetDsctoMaxArt(int AArticuloId, DateTime AFecha, int ASucursalId)
+        {
+            FSesionBD.SetQuery("SELECT PCTJE_DSCTO_MAX FROM ARTICULOS WHERE ARTICULO_ID = @ARTICULO_ID");
+            FSesionBD.SetQueryParamAsId("ARTICULO_ID", AArticuloId);
+            DataTable lTabla = FSesionBD.EjecutarQueryVista();
+            if (lTabla.Rows.Count == 0 || lTabla.Rows[0][0] == DBNull.Value)
+                return 100;
+            return Convert.ToDecimal(lTabla.Rows[0][0]);
+        }
     }
 }

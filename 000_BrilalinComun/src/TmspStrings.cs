@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Text;
 
@@ -12,6 +13,11 @@ namespace BrilalinComun
         public static bool EsRutaUnix(string ARuta)
         {
             return !string.IsNullOrEmpty(ARuta) && ARuta.Trim().StartsWith("/");
+        }
+
+        public static DateTime StrToDateTimeddMMyyyy(string AFecha)
+        {
+            return DateTime.ParseExact(AFecha.Trim(), "dd/MM/yyyy", CultureInfo.InvariantCulture);
         }
 
         //Quita acentos y caracteres fuera de ASCII (tickets de texto)

@@ -53,7 +53,7 @@ namespace LanraDor
                 if (LTabla != null && LTabla.Rows.Count > 0)
                 {
                     if (TmspOpcion.OpcStrToDecimal(LTabla.Rows[0]["PRECIO"].ToString()) != Decimal.Zero &&
-                        TmspOpcion.OpcStrToInt(LTabla.Rows[0]["MONEDA_ID"].ToString()) != Int32.Zero)
+                        TmspOpcion.OpcStrToInt(LTabla.Rows[0]["MONEDA_ID"].ToString()) != 0)
                     {
                         FBoPrecio.Importe = TmspOpcion.OpcStrToDecimal(LTabla.Rows[0]["PRECIO"].ToString());
                         FBoPrecio.Moneda.Id = TmspOpcion.OpcStrToInt(LTabla.Rows[0]["MONEDA_ID"].ToString());
@@ -88,7 +88,7 @@ namespace LanraDor
                 if (LTabla != null && LTabla.Rows.Count > 0)
                 {
                     if (TmspOpcion.OpcStrToDecimal(LTabla.Rows[0]["PRECIO"].ToString()) != Decimal.Zero &&
-                        TmspOpcion.OpcStrToInt(LTabla.Rows[0]["MONEDA_ID"].ToString()) != Int32.Zero)
+                        TmspOpcion.OpcStrToInt(LTabla.Rows[0]["MONEDA_ID"].ToString()) != 0)
                     {
                         FBoPrecio.Importe = TmspOpcion.OpcStrToDecimal(LTabla.Rows[0]["PRECIO"].ToString());
                         FBoPrecio.Moneda.Id = TmspOpcion.OpcStrToInt(LTabla.Rows[0]["MONEDA_ID"].ToString());
