@@ -59,12 +59,26 @@ namespace WelreRia.Tests
             EnviarFormulario(lCampos);
         }
 
-        //Pulsa un LinkButton: envía el formulario con __EVENTTARGET (nombre completo del control)
-        public void Pulsar(string ANombreCompleto)
+        //Pulsa el vínculo con el texto dado (LinkButton o botón de una cuadrícula)
+        public void Pulsar(string ATexto)
         {
+            PulsarVinculo(@"[^&]*", Regex.Escape(HttpUtility.HtmlEncode(ATexto)), ATexto);
+        }
+
+        //Pulsa el LinkButton cuyo nombre termina en ANombre, sea cual sea su texto
+        public void PulsarControl(string ANombre)
+        {
+            PulsarVinculo(@"[^&]*\$" + Regex.Escape(ANombre), "[^<]*", ANombre);
+        }
+
+        //Envía el __doPostBack del vínculo: objetivo y argumento
+        private void PulsarVinculo(string AObjetivo, string ATexto, string ADescripcion)
+        {
+            Match lVinculo = Regex.Match(Html, @"<a [^>]*href=""javascript:__doPostBack\(&#39;(" + AObjetivo + @")&#39;,&#39;([^&]*)&#39;\)""[^>]*>" + ATexto + "</a>");
+            Xunit.Assert.True(lVinculo.Success, "No está el vínculo " + ADescripcion);
             Dictionary<string, string> lCampos = CamposOcultos();
-            lCampos["__EVENTTARGET"] = ANombreCompleto;
-            lCampos["__EVENTARGUMENT"] = string.Empty;
+            lCampos["__EVENTTARGET"] = lVinculo.Groups[1].Value;
+            lCampos["__EVENTARGUMENT"] = HttpUtility.HtmlDecode(lVinculo.Groups[2].Value);
             EnviarFormulario(lCampos);
         }
 

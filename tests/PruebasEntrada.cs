@@ -46,12 +46,12 @@ namespace WelreRia.Tests
         {
             Navegador lNav = new Navegador();
             lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
-            lNav.Pulsar("ctl00$lnkbtnAcercaDe");
+            lNav.Pulsar("Acerca de");
             Assert.Equal("TmspPageAcercaDe.aspx", lNav.Pagina);
-            lNav.Pulsar("ctl00$lnkbtnNav");
+            lNav.Pulsar("Regresar");
             Assert.Equal("TmspPageMenuPrincipal.aspx", lNav.Pagina);
 
-            lNav.Pulsar("ctl00$lnkbtnNav");
+            lNav.Pulsar("Salir");
             Assert.Equal("TmspPageLogin.aspx", lNav.Pagina);
             lNav.Abrir("TmspPageMenuPrincipal.aspx");
             Assert.Equal("TmspPageLogin.aspx", lNav.Pagina);

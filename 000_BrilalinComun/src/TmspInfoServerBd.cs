@@ -19,8 +19,7 @@ namespace BrilalinComun
 
         public static DateTime GetFechaHoraServerSesion(TmspSesionBD ASesion)
         {
-            ASesion.SetQuery("SELECT CURRENT_TIMESTAMP FROM RDB$DATABASE");
-            return Convert.ToDateTime(ASesion.EjecutarQueryVista().Rows[0][0]);
+            return Convert.ToDateTime(ASesion.EjecutarEscalar("SELECT CURRENT_TIMESTAMP FROM RDB$DATABASE"));
         }
     }
 }

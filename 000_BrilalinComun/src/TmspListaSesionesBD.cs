@@ -12,6 +12,9 @@ namespace BrilalinComun
 
         public TmspSesionBD GetSesion(string ANombre)
         {
+            //"EmpresaBrilalin" y "EmpresaMsp" son nombres anteriores de la sesión de la empresa
+            if (ANombre == "EmpresaBrilalin" || ANombre == "EmpresaMsp")
+                ANombre = "Empresa";
             TmspSesionBD lSesion;
             if (!FSesiones.TryGetValue(ANombre, out lSesion))
                 throw new TmspException("No existe la sesión de base de datos " + ANombre + ".", 0, "TmspListaSesionesBD.GetSesion");

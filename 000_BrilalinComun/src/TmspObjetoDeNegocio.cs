@@ -47,17 +47,14 @@ namespace BrilalinComun
 
         public virtual void Recuperar()
         {
-            Recuperar(true);
+            Recuperar(false);
         }
 
         public virtual void Recuperar(bool ALazyMode)
         {
             try
             {
-                if (Id == 0)
-                    Persistor.Recuperar();
-                else
-                    Persistor.Recuperar(Id);
+                Persistor.Recuperar(Id);
                 if (!ALazyMode)
                     RecuperarObjetosEmbebidos();
             }

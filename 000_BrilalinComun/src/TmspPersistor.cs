@@ -15,8 +15,10 @@ namespace BrilalinComun
         {
         }
 
+        //Los persistores que sólo implementan Recuperar() leen el Id de su objeto
         public virtual void Recuperar(int AId)
         {
+            Recuperar();
         }
 
         public virtual void Guardar()

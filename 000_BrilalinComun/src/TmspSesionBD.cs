@@ -155,9 +155,14 @@ namespace BrilalinComun
             FValoresRetorno.Clear();
         }
 
+        //Si el parámetro ya tiene valor, lo reemplaza
         public void SetQueryParam(string AParam, object AValor)
         {
-            FComando.Parameters.AddWithValue("@" + AParam, AValor ?? DBNull.Value);
+            string lNombre = "@" + AParam;
+            if (FComando.Parameters.Contains(lNombre))
+                FComando.Parameters[lNombre].Value = AValor ?? DBNull.Value;
+            else
+                FComando.Parameters.AddWithValue(lNombre, AValor ?? DBNull.Value);
         }
 
         public void SetQueryParamAsId(string AParam, int AId)
@@ -249,14 +254,21 @@ namespace BrilalinComun
         //Siguiente valor de un generador
         public int GenId(string AGenerador)
         {
-            SetQuery("SELECT GEN_ID(" + AGenerador + ", 1) FROM RDB$DATABASE");
+            return Convert.ToInt32(EjecutarEscalar("SELECT GEN_ID(" + AGenerador + ", 1) FROM RDB$DATABASE"));
+        }
+
+        //Consulta de un valor que no reemplaza la consulta en curso de la sesión
+        internal object EjecutarEscalar(string ASql)
+        {
+            Conectar();
             try
             {
-                return Convert.ToInt32(FComando.ExecuteScalar());
+                using (FbCommand lComando = new FbCommand(ASql, FConexion, FTransaccion))
+                    return lComando.ExecuteScalar();
             }
             catch (FbException ex)
             {
-                throw new TmspExceptionBaseDatos(DescribirError(ex), ex.ErrorCode, "TmspSesionBD.GenId");
+                throw new TmspExceptionBaseDatos(DescribirError(ex), ex.ErrorCode, "TmspSesionBD.EjecutarEscalar");
             }
         }
 

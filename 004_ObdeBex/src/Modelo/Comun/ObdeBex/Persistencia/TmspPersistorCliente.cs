@@ -201,7 +201,8 @@ namespace ObdeBex
                         lAndGeneral.Append(lRow["PAIS"]);
                         lAndGeneral.Append("@");
                         lAndGeneral.Append(lRow["CODIGO_POSTAL"]);
-                        FBOCliente.DireccionImp = lAndGeneral.ToString();
+                        if (lRow["ES_DIR_PPAL"].ToString() == "S" || string.IsNullOrEmpty(FBOCliente.DireccionImp))
+                            FBOCliente.DireccionImp = lAndGeneral.ToString();
 
                         lDireccionCliente.RFCCurp = lRow["RFC_CURP"].ToString();
                         lDireccionCliente.Telefono = lRow["TELEFONO1"].ToString();
