@@ -82,6 +82,7 @@ pid $T/nginx.pid;
 error_log $T/nginx-error.log;
 events { worker_connections 64; }
 http {
+  include /etc/nginx/mime.types;
   access_log off;
   client_body_temp_path $T/cuerpo;
   fastcgi_temp_path $T/fastcgi;
@@ -92,6 +93,11 @@ http {
     listen 127.0.0.1:$PUERTO;
     root $WEB;
     index Default.aspx;
+    # Archivos estáticos (estilos, scripts, imágenes, tickets) sin pasar por ASP.NET; un favicon que
+    # no existe no debe llegar al login, que reiniciaría el proceso de entrada
+    location ~* \.(css|js|png|jpg|gif|ico|txt|htm)\$ {
+      try_files \$uri =404;
+    }
     location / {
       include /etc/nginx/fastcgi_params;
       fastcgi_param PATH_INFO "";

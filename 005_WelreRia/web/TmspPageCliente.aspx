@@ -3,6 +3,7 @@
 <asp:Content ID="Contenido" ContentPlaceHolderID="ContentPlaceHolder1" runat="server">
   <uc:Acciones ID="usrctrlAcciones" runat="server" HabilitarModificacion="false" />
   <asp:Label ID="lblMensaje" runat="server" CssClass="MensajeError" />
+  <a class="ToggleMenu" href="#">Acciones</a>
   <ul class="Menu">
     <li><asp:LinkButton ID="lnkbtnNuevaVisita" runat="server" Text="Nueva visita" OnClick="lnkbtnNuevaVisita_Click" /></li>
     <li><asp:LinkButton ID="lnkbtnCartera" runat="server" Text="Cartera" OnClick="lnkbtnCartera_Click" /></li>
