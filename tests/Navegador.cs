@@ -53,30 +53,45 @@ namespace WelreRia.Tests
         //Envía el formulario de la página actual: campos ocultos y los valores dados (nombres dentro del contenido)
         public void Enviar(params string[] ANombresYValores)
         {
+            EnviarFormulario(Campos(ANombresYValores));
+        }
+
+        //Campos ocultos de la página más los valores dados
+        private Dictionary<string, string> Campos(string[] ANombresYValores)
+        {
             Dictionary<string, string> lCampos = CamposOcultos();
             for (int i = 0; i < ANombresYValores.Length; i += 2)
                 lCampos[PrefijoContenido + ANombresYValores[i]] = ANombresYValores[i + 1];
-            EnviarFormulario(lCampos);
+            return lCampos;
         }
 
         //Pulsa el vínculo con el texto dado (LinkButton o botón de una cuadrícula)
-        public void Pulsar(string ATexto)
+        public void Pulsar(string ATexto, params string[] ANombresYValores)
         {
-            PulsarVinculo(@"[^&]*", Regex.Escape(HttpUtility.HtmlEncode(ATexto)), ATexto);
+            PulsarVinculo(@"[^&]*", Regex.Escape(HttpUtility.HtmlEncode(ATexto)), ATexto, ANombresYValores);
         }
 
         //Pulsa el LinkButton cuyo nombre termina en ANombre, sea cual sea su texto
-        public void PulsarControl(string ANombre)
+        public void PulsarControl(string ANombre, params string[] ANombresYValores)
         {
-            PulsarVinculo(@"[^&]*\$" + Regex.Escape(ANombre), "[^<]*", ANombre);
+            PulsarVinculo(@"[^&]*\$" + Regex.Escape(ANombre), "[^<]*", ANombre, ANombresYValores);
+        }
+
+        //Envía los valores dados como postback automático del control ANombre (lista, casilla)
+        public void Cambiar(string ANombre, params string[] ANombresYValores)
+        {
+            Dictionary<string, string> lCampos = Campos(ANombresYValores);
+            lCampos["__EVENTTARGET"] = PrefijoContenido + ANombre;
+            lCampos["__EVENTARGUMENT"] = string.Empty;
+            EnviarFormulario(lCampos);
         }
 
         //Envía el __doPostBack del vínculo: objetivo y argumento
-        private void PulsarVinculo(string AObjetivo, string ATexto, string ADescripcion)
+        private void PulsarVinculo(string AObjetivo, string ATexto, string ADescripcion, string[] ANombresYValores)
         {
             Match lVinculo = Regex.Match(Html, @"<a [^>]*href=""javascript:__doPostBack\(&#39;(" + AObjetivo + @")&#39;,&#39;([^&]*)&#39;\)""[^>]*>" + ATexto + "</a>");
             Xunit.Assert.True(lVinculo.Success, "No está el vínculo " + ADescripcion);
-            Dictionary<string, string> lCampos = CamposOcultos();
+            Dictionary<string, string> lCampos = Campos(ANombresYValores);
             lCampos["__EVENTTARGET"] = lVinculo.Groups[1].Value;
             lCampos["__EVENTARGUMENT"] = HttpUtility.HtmlDecode(lVinculo.Groups[2].Value);
             EnviarFormulario(lCampos);

@@ -23,11 +23,12 @@ namespace BrilalinComun
         {
             FDescripcionSingular = "agente";
             FDescripcionPlural = "agentes";
+            Persistor = new TmspPersistorAgente(this);
         }
 
         public void RecuperarPorUsuarioBrilalin(string ANombreUsuario, bool ATransaccionPropia)
         {
-            new TmspPersistorAgente(this).RecuperarPorUsuarioBrilalin(ANombreUsuario);
+            ((TmspPersistorAgente)Persistor).RecuperarPorUsuarioBrilalin(ANombreUsuario);
         }
     }
 }

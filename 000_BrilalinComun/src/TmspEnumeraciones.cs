@@ -13,5 +13,12 @@ namespace BrilalinComun
             PageRegistroDeCobro,
             RW_PEDIDO
         }
+
+        //Tipo de periodo de un visor, con los valores de TmspOpcionPeriodo: todo, o los últimos días (hoy)
+        public static class TmspTipoPeriodo
+        {
+            public const int PerTodos = 0;
+            public const int PerHoy = 3;
+        }
     }
 }

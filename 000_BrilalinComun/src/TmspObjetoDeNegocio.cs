@@ -57,6 +57,8 @@ namespace BrilalinComun
                 Persistor.Recuperar(Id);
                 if (!ALazyMode)
                     RecuperarObjetosEmbebidos();
+                EsNuevo = false;
+                EsModificado = false;
             }
             catch (TmspException ex)
             {

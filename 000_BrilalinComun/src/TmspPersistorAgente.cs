@@ -21,7 +21,18 @@ namespace BrilalinComun
         {
             FSesionBD.SetQuery("SELECT * FROM AGENTES WHERE UPPER(USUARIO) = UPPER(@USUARIO)");
             FSesionBD.SetQueryParam("USUARIO", ANombreUsuario);
-            DataTable lTabla = FSesionBD.EjecutarQueryVista();
+            LeerAgente(FSesionBD.EjecutarQueryVista());
+        }
+
+        public override void Recuperar()
+        {
+            FSesionBD.SetQuery("SELECT * FROM AGENTES WHERE AGENTE_ID = @AGENTE_ID");
+            FSesionBD.SetQueryParamAsId("AGENTE_ID", FBoAgente.Id);
+            LeerAgente(FSesionBD.EjecutarQueryVista());
+        }
+
+        private void LeerAgente(DataTable lTabla)
+        {
             FBoAgente.Inicializar();
             if (lTabla.Rows.Count == 0)
                 return;

@@ -20,6 +20,21 @@ namespace BrilalinComun
             return DateTime.ParseExact(AFecha.Trim(), "dd/MM/yyyy", CultureInfo.InvariantCulture);
         }
 
+        //Fecha con el formato "dd/MMM/yy HH:mm" de la cultura actual
+        public static DateTime StrToDateTimeddMMMyyHHmm(string AFecha)
+        {
+            return DateTime.ParseExact(AFecha.Trim(), "dd/MMM/yy HH:mm", CultureInfo.CurrentCulture);
+        }
+
+        //Total de caracteres de las cadenas ya asignadas en el arreglo
+        public static int TamanoArregloCadenas(ref string[] AArreglo)
+        {
+            int lTamano = 0;
+            foreach (string lCadena in AArreglo)
+                lTamano += lCadena == null ? 0 : lCadena.Length;
+            return lTamano;
+        }
+
         //Quita acentos y caracteres fuera de ASCII (tickets de texto)
         public static string GetTextoSoloAscii(string ATexto)
         {

@@ -828,7 +828,7 @@ namespace WelreRia
         {
             TmspBoPreferenciasCc vBoPrefcc = new TmspBoPreferenciasCc();
             vBoPrefcc.Recuperar(false);
-            if ((vBoPrefcc.EmitirCfdiCobros == TmspBoPreferenciasCc.TmspEmitirCfdiDeLosCobros.NoDefinido)) 
+            if ((vBoPrefcc.EmitirCfdiCobros == TmspBoPreferenciasCc.TmspEmitirCfdiDeLosCobros.mtrNoDefinido)) 
             {
                 TmspMensajesWeb.Error(lblMensaje,cMensajePrefEmitirCfdis);
                 return;
