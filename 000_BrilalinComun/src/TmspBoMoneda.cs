@@ -29,7 +29,7 @@ namespace BrilalinComun
         {
         }
 
-        //Tipo de cambio vigente a la fecha; la moneda local vale 1
+        //Tipo de cambio vigente a la fecha; la moneda local vale 1 y sin tipo de cambio registrado es 0
         public decimal GetTipoCambio(DateTime AFecha)
         {
             if (EsMonedaLocal)
@@ -77,9 +77,7 @@ namespace BrilalinComun
             FSesionBD.SetQueryParamAsId("MONEDA_ID", FBoMoneda.Id);
             FSesionBD.SetQueryParam("FECHA", AFecha.Date);
             DataTable lTabla = FSesionBD.EjecutarQueryVista();
-            if (lTabla.Rows.Count == 0)
-                throw new TmspException("La moneda " + FBoMoneda.Nombre + " no tiene tipo de cambio al " + AFecha.ToString("dd/MM/yyyy") + ".", 0, "TmspPersistorMoneda");
-            return Convert.ToDecimal(lTabla.Rows[0][0]);
+            return lTabla.Rows.Count == 0 ? 0 : Convert.ToDecimal(lTabla.Rows[0][0]);
         }
     }
 }

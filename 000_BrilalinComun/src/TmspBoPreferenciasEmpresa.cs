@@ -33,6 +33,7 @@ namespace BrilalinComun
         public bool ComprometerUnidadesEnPedidos { get; set; }
         public bool AceptarPedidosParciales { get; set; }
         public bool AceptarPartidasParciales { get; set; }
+        public bool IntegVeConIn { get; set; }
 
         public TmspBoPreferenciasEmpresa() : this("Empresa")
         {
@@ -112,6 +113,7 @@ namespace BrilalinComun
             FBoPreferencias.ComprometerUnidadesEnPedidos = TmspOpcion.OpcStrToBool(Leer("COMPROMETER_UNIDADES_PEDIDOS"));
             FBoPreferencias.AceptarPedidosParciales = TmspOpcion.OpcStrToBool(Leer("ACEPTAR_PEDIDOS_PARCIALES"));
             FBoPreferencias.AceptarPartidasParciales = TmspOpcion.OpcStrToBool(Leer("ACEPTAR_PARTIDAS_PARCIALES"));
+            FBoPreferencias.IntegVeConIn = TmspOpcion.OpcStrToBool(Leer("INTEG_VE_CON_IN"));
             FBoPreferencias.EsNuevo = false;
             FBoPreferencias.EsModificado = false;
         }

@@ -6,7 +6,7 @@ using BrilalinComun.TmspCommon;
 namespace BrilalinComun
 {
     /// <summary>
-    /// Tipo de impuesto (TIPOS_IMPUESTOS): su naturaleza (I impuesto, R retenido, O otros) y los
+    /// Tipo de impuesto (TIPOS_IMPUESTOS): su naturaleza (I trasladado, R retenido) y los
     /// tipos de impuesto que grava (TIPOS_IMPUESTOS_GRAVADOS).
     /// </summary>
     [Serializable]
@@ -58,18 +58,7 @@ namespace BrilalinComun
             if (lTabla.Rows.Count == 0)
                 throw new TmspException("No existe el tipo de impuesto " + AId + ".", 1, "TmspPersistorTipoImpuesto");
             FBoTipoImpuesto.Nombre = lTabla.Rows[0]["NOMBRE"].ToString();
-            switch (lTabla.Rows[0]["TIPO"].ToString())
-            {
-                case "R":
-                    FBoTipoImpuesto.Naturaleza = TmspNaturalezaImpuestoType.tninRetenido;
-                    break;
-                case "O":
-                    FBoTipoImpuesto.Naturaleza = TmspNaturalezaImpuestoType.tninOtros;
-                    break;
-                default:
-                    FBoTipoImpuesto.Naturaleza = TmspNaturalezaImpuestoType.Impuesto;
-                    break;
-            }
+            FBoTipoImpuesto.Naturaleza = lTabla.Rows[0]["TIPO"].ToString() == "R" ? TmspNaturalezaImpuestoType.tninRetenido : TmspNaturalezaImpuestoType.Impuesto;
             FSesionBD.SetQuery("SELECT TIPO_IMPTO_GRAV_ID FROM TIPOS_IMPUESTOS_GRAVADOS WHERE TIPO_IMPTO_ID = @TIPO_IMPTO_ID");
             FSesionBD.SetQueryParamAsId("TIPO_IMPTO_ID", AId);
             FBoTipoImpuesto.TiposGravados.Clear();

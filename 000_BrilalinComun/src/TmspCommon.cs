@@ -29,12 +29,15 @@ namespace BrilalinComun.TmspCommon
         Forbidden = 2
     }
 
+    /// <summary>
+    /// Naturaleza de un tipo de impuesto: trasladado (se cobra al cliente) o retenido.
+    /// </summary>
     public enum TmspNaturalezaImpuestoType
     {
         Impuesto = 0,
         tpntnImpuesto = 0,
-        tninRetenido = 1,
-        tninOtros = 2
+        tninOtros = 0,
+        tninRetenido = 1
     }
 
     /// <summary>

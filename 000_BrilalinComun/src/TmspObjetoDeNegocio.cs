@@ -54,7 +54,11 @@ namespace BrilalinComun
         {
             try
             {
-                Persistor.Recuperar(Id);
+                //Sin Id, el persistor recupera con los demás datos del objeto
+                if (Id == 0)
+                    Persistor.Recuperar();
+                else
+                    Persistor.Recuperar(Id);
                 if (!ALazyMode)
                     RecuperarObjetosEmbebidos();
                 EsNuevo = false;

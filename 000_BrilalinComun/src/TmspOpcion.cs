@@ -5,7 +5,7 @@ namespace BrilalinComun
 {
     /// <summary>
     /// Opción con llave y nombre (preferencias de la empresa, opciones del usuario) y conversiones
-    /// de los valores leídos de la base de datos.
+    /// de los valores leídos de la base de datos. Una opción que no está guardada tiene valor nulo.
     /// </summary>
     [Serializable]
     public class TmspOpcion
@@ -20,8 +20,6 @@ namespace BrilalinComun
         {
             Llave = ALlave;
             Nombre = ANombre;
-            ValorString = string.Empty;
-            ValorBlobString = string.Empty;
         }
 
         public static bool OpcStrToBool(string AValor)

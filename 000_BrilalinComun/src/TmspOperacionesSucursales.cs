@@ -59,6 +59,22 @@ namespace BrilalinComun
             return lTabla.Rows.Count > 0 ? lTabla.Rows[0][0].ToString() : string.Empty;
         }
 
+        //Deja los almacenes (columna ALMACEN_ID) de la sucursal dada o de sucursales a las que el usuario tiene acceso
+        public DataTable FiltrarAlmacenesAsignadosAUnaSucursalYALasSucursalesALasQueTieneAcceso(int ASucursalId, DataTable AAlmacenes)
+        {
+            string lUsuario = TmspStrgyVarGlobales.GetInstancia().Usuario.Nombre;
+            DataTable lFiltrados = AAlmacenes.Clone();
+            foreach (DataRow lRow in AAlmacenes.Rows)
+            {
+                int lAlmacenId = Convert.ToInt32(lRow["ALMACEN_ID"]);
+                int lEnSucursal = Contar("SELECT COUNT(*) FROM ELEMENTOS_SUCURSALES WHERE NOMBRE_CATALOGO = 'ALMACENES' AND ELEMENTO_ID = @ELEMENTO_ID AND SUCURSAL_ID = @SUCURSAL_ID",
+                    "ELEMENTO_ID", lAlmacenId, "SUCURSAL_ID", ASucursalId);
+                if (lEnSucursal > 0 || lUsuario.ToUpper() == "SYSDBA" || VerificarSiUsuarioTieneAccesoASucursalDeElemento(lAlmacenId, lUsuario, "ALMACENES"))
+                    lFiltrados.ImportRow(lRow);
+            }
+            return lFiltrados;
+        }
+
         //Sucursales a las que el usuario tiene acceso; SYSDBA tiene acceso a todas
         public DataTable RecuperarSucursalesDependiendoDelAccesoYPermisosDelAgente(string AUsuario)
         {

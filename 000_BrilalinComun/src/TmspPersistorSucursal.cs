@@ -21,6 +21,15 @@ namespace BrilalinComun
             return lTabla.Rows.Count > 0 ? lTabla.Rows[0][0].ToString() : string.Empty;
         }
 
+        //Elementos del catálogo (p. ej. PRECIOS_EMPRESA) asignados a la sucursal: columna ELEM_CAT_ID
+        public DataTable RecuperarElementosDeUnCatalogoALosQueTieneAccesoUnaSucursal(int ASucursalId, string ACatalogo)
+        {
+            FSesionBD.SetQuery("SELECT ELEMENTO_ID AS ELEM_CAT_ID FROM ELEMENTOS_SUCURSALES WHERE NOMBRE_CATALOGO = @CATALOGO AND SUCURSAL_ID = @SUCURSAL_ID");
+            FSesionBD.SetQueryParam("CATALOGO", ACatalogo);
+            FSesionBD.SetQueryParamAsId("SUCURSAL_ID", ASucursalId);
+            return FSesionBD.EjecutarQueryVista();
+        }
+
         public List<string> RecuperarListaSeriesPedidosSucursal(int ASucursalId)
         {
             FSesionBD.SetQuery("SELECT SERIE FROM SERIES_SUCURSALES WHERE SUCURSAL_ID = @SUCURSAL_ID AND TIPO_DOCTO = 'P' ORDER BY SERIE");
