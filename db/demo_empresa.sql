@@ -152,6 +152,9 @@ INSERT INTO RAZONES_VIS_INEF (RAZON_VIS_INEF_ID, NOMBRE, ES_PREDET) VALUES (2, '
 INSERT INTO CUENTAS_CORREO (CUENTA_CORREO_ID, NOMBRE_REMITENTE, CORREO_REMITENTE) VALUES (1, 'Ventas Demo', 'ventas@demo.mx');
 INSERT INTO OPCIONES (LLAVE, NOMBRE, VALOR) VALUES ('\PreferenciasEmpresa\Administrador móvil', 'SMTP_MER_CUENTA_CORREO_ID', '1');
 INSERT INTO OPCIONES (LLAVE, NOMBRE, VALOR) VALUES ('\PreferenciasEmpresa\Administrador móvil', 'ENVIAR_CORREO_DOCS_VISITA', 'S');
+INSERT INTO OPCIONES (LLAVE, NOMBRE, VALOR_BLOB) VALUES ('\CuerposEmails', 'PED', 'Le enviamos anexo su pedido. Gracias por su preferencia.');
+INSERT INTO OPCIONES (LLAVE, NOMBRE, VALOR_BLOB) VALUES ('\CuerposEmails', 'CC_R', 'Le enviamos anexo el recibo de su pago. Gracias.');
+INSERT INTO OPCIONES (LLAVE, NOMBRE, VALOR_BLOB) VALUES ('\CuerposEmails', 'CC_P', 'Le enviamos anexo el recibo de su pago por depositar. Gracias.');
 
 
 /* Artículos con impuestos, listas de precios, políticas de descuento y existencias en dos almacenes */

@@ -68,7 +68,7 @@ namespace WelreRia.Tests
         //Pulsa el vínculo con el texto dado (LinkButton o botón de una cuadrícula)
         public void Pulsar(string ATexto, params string[] ANombresYValores)
         {
-            PulsarVinculo(@"[^&]*", Regex.Escape(HttpUtility.HtmlEncode(ATexto)), ATexto, ANombresYValores);
+            PulsarVinculo(@"[^&]*", @"\s*" + Regex.Escape(HttpUtility.HtmlEncode(ATexto)) + @"\s*", ATexto, ANombresYValores);
         }
 
         //Pulsa el LinkButton cuyo nombre termina en ANombre, sea cual sea su texto

@@ -13,10 +13,15 @@ namespace WelreRia.Tests
         {
             Navegador lNav = new Navegador();
             lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
-            lNav.Abrir("TmspPageCliente.aspx?Id=2&LeerBd=true&Modo=browse");
+            lNav.Abrir("TmspPageCliente.aspx?Id=1&LeerBd=true&Modo=browse");
             lNav.Pulsar("Nueva visita");
             Assert.Equal("TmspPageVisita.aspx", lNav.Pagina);
             Assert.Contains("Visita nueva", lNav.Texto);
+
+            //A un cliente suspendido no se le capturan pedidos
+            Assert.Contains("Cliente suspendido", lNav.Texto);
+            Assert.Contains("Razones de suspensión Atraso mayor de 10 días.", lNav.Texto);
+            Assert.DoesNotMatch(@"href=""[^""]*lnkbtnNuevoPedido", lNav.Html);
 
             //Sin documentos ni razón de inefectiva no se guarda
             lNav.PulsarControl("lnkbtnGuardar", "txtbxObservaciones", "Sin pedido hoy");
@@ -29,15 +34,15 @@ namespace WelreRia.Tests
 
             lNav.Pulsar("Inicio");
             lNav.Pulsar("Visitas");
-            Assert.Contains("Farmacia del Centro", lNav.Texto);
+            Assert.Contains("Abarrotes La Esperanza", lNav.Texto);
             lNav.PulsarControl("lnkbtnFiltrosAplicados");
             lNav.Enviar("usrctrlVisor$drpdwnlstFiltroPrincipal", "F", "usrctrlVisor$Periodo", "rdbtnFiltroDias",
                 "usrctrlVisor$txtbxDias", "1", "usrctrlVisor$btnFiltro", "Aceptar");
-            Assert.Contains("0 visitas", lNav.Texto);
+            Assert.DoesNotContain("Abarrotes La Esperanza", lNav.Texto);
             lNav.PulsarControl("lnkbtnFiltrosAplicados");
             lNav.Enviar("usrctrlVisor$drpdwnlstFiltroPrincipal", "I", "usrctrlVisor$Periodo", "rdbtnFiltroDias",
                 "usrctrlVisor$txtbxDias", "1", "usrctrlVisor$btnFiltro", "Aceptar");
-            Assert.Contains("1 visita", lNav.Texto);
+            Assert.Contains("Abarrotes La Esperanza 1 visita", lNav.Texto);
 
             lNav.Pulsar(System.Text.RegularExpressions.Regex.Match(lNav.Texto, @"\d\d/\w+/\d\d").Value);
             Assert.Equal("TmspPageVisita.aspx", lNav.Pagina);

@@ -1,7 +1,9 @@
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Configuration;
 using System.IO;
+using System.Net.Configuration;
 using System.Net.Mail;
 
 namespace BrilalinComun
@@ -69,20 +71,37 @@ namespace BrilalinComun
                 AgregarDirecciones(lMensaje.CC, lCorreo.DestinatariosCC);
                 AgregarDirecciones(lMensaje.Bcc, lCorreo.DestinatariosBCC);
                 lMensaje.Subject = lCorreo.AsuntoCorreo;
-                lMensaje.Body = lCorreo.CuerpoCorreo;
+                lMensaje.Body = lCorreo.CuerpoCorreo ?? string.Empty;
                 lMensaje.IsBodyHtml = lCorreo.IsBodyHtml;
                 if (lCorreo.ArchivosAnexos != null)
                 {
                     foreach (string lArchivo in lCorreo.ArchivosAnexos)
                         lMensaje.Attachments.Add(new Attachment(lArchivo));
                 }
-                new SmtpClient().Send(lMensaje);
+                CrearClienteSmtp().Send(lMensaje);
             }
             if (BorraArchivosAnexos && lCorreo.ArchivosAnexos != null)
             {
                 foreach (string lArchivo in lCorreo.ArchivosAnexos)
                     File.Delete(lArchivo);
             }
+        }
+
+        //Mono no aplica por sí mismo la sección system.net/mailSettings/smtp al cliente
+        private static SmtpClient CrearClienteSmtp()
+        {
+            SmtpClient lCliente = new SmtpClient();
+            SmtpSection lConfig = (SmtpSection)ConfigurationManager.GetSection("system.net/mailSettings/smtp");
+            if (lConfig == null)
+                return lCliente;
+            lCliente.DeliveryMethod = lConfig.DeliveryMethod;
+            lCliente.PickupDirectoryLocation = lConfig.SpecifiedPickupDirectory.PickupDirectoryLocation;
+            if (!string.IsNullOrEmpty(lConfig.Network.Host))
+            {
+                lCliente.Host = lConfig.Network.Host;
+                lCliente.Port = lConfig.Network.Port;
+            }
+            return lCliente;
         }
 
         private static void AgregarDirecciones(MailAddressCollection ADestino, Collection<MailAddress> ADirecciones)

@@ -191,12 +191,19 @@ namespace BrilalinComun
             return FValoresRetorno[AParam];
         }
 
+        //La consulta pudo fijarse antes de iniciar la transacción
+        private FbCommand Comando()
+        {
+            FComando.Transaction = FTransaccion;
+            return FComando;
+        }
+
         public DataTable EjecutarQueryVista()
         {
             DataTable lTabla = new DataTable();
             try
             {
-                using (FbDataAdapter lAdapter = new FbDataAdapter(FComando))
+                using (FbDataAdapter lAdapter = new FbDataAdapter(Comando()))
                 {
                     lAdapter.Fill(lTabla);
                 }
@@ -212,7 +219,7 @@ namespace BrilalinComun
         {
             try
             {
-                return FComando.ExecuteReader();
+                return Comando().ExecuteReader();
             }
             catch (FbException ex)
             {
@@ -224,7 +231,7 @@ namespace BrilalinComun
         {
             try
             {
-                FComando.ExecuteNonQuery();
+                Comando().ExecuteNonQuery();
             }
             catch (FbException ex)
             {
@@ -236,7 +243,7 @@ namespace BrilalinComun
         {
             try
             {
-                using (FbDataReader lReader = FComando.ExecuteReader())
+                using (FbDataReader lReader = Comando().ExecuteReader())
                 {
                     if (lReader.Read())
                     {

@@ -240,6 +240,15 @@ namespace ElteVel
         }
       }
 
+      //Relacionar los pedidos y cobros con la visita
+      if (FBOVisita.EsNuevo == false)
+      {
+        BorrarRelacionesVisita(FBOVisita.Id, "P");
+        BorrarRelacionesVisita(FBOVisita.Id, "R");
+      }
+      GuardarRelacionPedidos();
+      GuardarRelacionCobros();
+
       FSesionBD.CommitTransaction(this);
     }
 
@@ -365,7 +374,7 @@ namespace ElteVel
         {
           lStSql.AppendLine("'CC',");
         }
-        lStSql.AppendLine("'MR') ");
+        lStSql.AppendLine("'W1') ");
         FSesionBD.SetQuery(lStSql.ToString());
         FSesionBD.SetQueryParamAsId("VISITA_ID", FBOVisita.Id);
         FSesionBD.SetQueryParam("TIPO_DOCTO", ATipoDocto);

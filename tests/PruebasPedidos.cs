@@ -1,0 +1,68 @@
+using System.Text.RegularExpressions;
+using Xunit;
+
+namespace WelreRia.Tests
+{
+    /// <summary>
+    /// Pedidos a través del sitio: captura de un pedido dentro de una visita, con precio de la lista del
+    /// cliente, descuento por volumen e impuestos; guardado de la visita, envío por correo y consulta.
+    /// </summary>
+    public class PruebasPedidos
+    {
+        private static void CapturarPartida(Navegador ANav, string AArticulo, string ACantidad)
+        {
+            ANav.PulsarControl("lnkbtnAnadirPartida");
+            ANav.Enviar("usrctrlBuscador$txtbxDescripcion", AArticulo, "usrctrlBuscador$rdbtnBusqueda", "NOMBRE",
+                "usrctrlBuscador$btnBuscar", "Buscar");
+            ANav.Enviar("txtbxCantidad", ACantidad, "btnGuardar", "Aceptar");
+            ANav.Pulsar("Regresar");
+        }
+
+        [Fact]
+        public void PedidoEnVisita_SeGuardaEnviaYConsulta()
+        {
+            Navegador lNav = new Navegador();
+            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
+            lNav.Abrir("TmspPageCliente.aspx?Id=2&LeerBd=true&Modo=browse");
+            lNav.Pulsar("Nueva visita");
+            lNav.PulsarControl("lnkbtnNuevoPedido");
+            Assert.Contains("Pedido nuevo", lNav.Texto);
+
+            //Farmacia del Centro compra con la lista Mayoreo (38.00); 12 botellas alcanzan el 5% por volumen
+            CapturarPartida(lNav, "aceite", "12");
+            //12 x 38.00 = 456.00; 5% = 22.80; neto 433.20; IVA 16% = 69.31; total 502.51
+            Assert.Contains("Subtotal 456.00 Descuento 22.80 $433.20 Impuestos 69.31 Total $502.51", lNav.Texto);
+            Assert.Contains("Aceite 1 L 12 38.00 5% 433.20", lNav.Texto);
+
+            lNav.PulsarControl("lnkbtnGuardar");
+            Assert.Equal("TmspPageVisita.aspx", lNav.Pagina);
+            Assert.Contains("Pedido CE1 $502.51", lNav.Texto);
+            lNav.PulsarControl("lnkbtnGuardar");
+            Assert.Equal("TmspPageCliente.aspx", lNav.Pagina);
+
+            //El pedido se envió al correo del cliente al guardar la visita
+            lNav.Pulsar("Pedidos");
+            Assert.Contains("1 pedido", lNav.Texto);
+            lNav.Pulsar(Regex.Match(lNav.Texto, @"\d\d/\w+/\d\d").Value);
+            Assert.Contains("Pedido pendiente", lNav.Texto);
+            Assert.Contains("Folio CE1", lNav.Texto);
+            Assert.Contains("Total $502.51", lNav.Texto);
+            Assert.Matches(@"Enviado por correo el \S+ \S+ a farmacia@centro\.mx", lNav.Texto);
+        }
+
+        [Fact]
+        public void PedidoEnDolares_ConvierteElPrecioConElTipoDeCambio()
+        {
+            Navegador lNav = new Navegador();
+            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
+            lNav.Abrir("TmspPageCliente.aspx?Id=4&LeerBd=true&Modo=browse");
+            lNav.Pulsar("Nueva visita");
+            lNav.PulsarControl("lnkbtnNuevoPedido");
+
+            //Papelería Sur compra en dólares con la lista (40.00 pesos) al tipo de cambio 17.50
+            CapturarPartida(lNav, "aceite", "12");
+            //12 x 40 / 17.50 = 27.43; 5% = 1.37; neto 26.06; IVA 16% = 4.17; total 30.23
+            Assert.Contains("Subtotal 27.43 Descuento 1.37 $26.06 Impuestos 4.17 Total $30.23 US$", lNav.Texto);
+        }
+    }
+}
