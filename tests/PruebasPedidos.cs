@@ -36,16 +36,20 @@ namespace WelreRia.Tests
 
             lNav.PulsarControl("lnkbtnGuardar");
             Assert.Equal("TmspPageVisita.aspx", lNav.Pagina);
-            Assert.Contains("Pedido CE1 $502.51", lNav.Texto);
+            string lFolio = Regex.Match(lNav.Texto, @"Pedido (CE\d+) \$502\.51").Groups[1].Value;
+            Assert.NotEqual(string.Empty, lFolio);
             lNav.PulsarControl("lnkbtnGuardar");
             Assert.Equal("TmspPageCliente.aspx", lNav.Pagina);
 
             //El pedido se envió al correo del cliente al guardar la visita
             lNav.Pulsar("Pedidos");
-            Assert.Contains("1 pedido", lNav.Texto);
+            lNav.PulsarControl("lnkbtnFiltrosAplicados");
+            lNav.Enviar("usrctrlVisor$drpdwnlstFiltroPrincipal", "P", "usrctrlVisor$Periodo", "rdbtnFiltroDias",
+                "usrctrlVisor$txtbxDias", "1", "usrctrlVisor$btnFiltro", "Aceptar");
+            Assert.Contains("Farmacia del Centro 1 pedido", lNav.Texto);
             lNav.Pulsar(Regex.Match(lNav.Texto, @"\d\d/\w+/\d\d").Value);
             Assert.Contains("Pedido pendiente", lNav.Texto);
-            Assert.Contains("Folio CE1", lNav.Texto);
+            Assert.Contains("Folio " + lFolio, lNav.Texto);
             Assert.Contains("Total $502.51", lNav.Texto);
             Assert.Matches(@"Enviado por correo el \S+ \S+ a farmacia@centro\.mx", lNav.Texto);
         }
@@ -63,6 +67,50 @@ namespace WelreRia.Tests
             CapturarPartida(lNav, "aceite", "12");
             //12 x 40 / 17.50 = 27.43; 5% = 1.37; neto 26.06; IVA 16% = 4.17; total 30.23
             Assert.Contains("Subtotal 27.43 Descuento 1.37 $26.06 Impuestos 4.17 Total $30.23 US$", lNav.Texto);
+        }
+
+        [Fact]
+        public void PedidoConPrecioDeOtraLista_SeCancelaYSaleDeLaVisita()
+        {
+            Navegador lNav = new Navegador();
+            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
+            lNav.Abrir("TmspPageCliente.aspx?Id=2&LeerBd=true&Modo=browse");
+            lNav.Pulsar("Nueva visita");
+            lNav.PulsarControl("lnkbtnNuevoPedido");
+            lNav.PulsarControl("lnkbtnAnadirPartida");
+            lNav.Enviar("usrctrlBuscador$txtbxDescripcion", "arroz", "usrctrlBuscador$rdbtnBusqueda", "NOMBRE",
+                "usrctrlBuscador$btnBuscar", "Buscar");
+            //Se elige el precio de la primera lista (Lista, 25.00) en lugar del de Mayoreo
+            lNav.Pulsar("Sel", "txtbxCantidad", "3");
+            lNav.Enviar("txtbxCantidad", "3", "btnGuardar", "Aceptar");
+            lNav.Pulsar("Regresar");
+            Assert.Contains("Arroz 1 kg 3 25.00 0% 75.00", lNav.Texto);
+            lNav.PulsarControl("lnkbtnGuardar");
+            Assert.Matches(@"Documentos Pedido CE\d+ \$75\.00", lNav.Texto);
+
+            lNav.Pulsar("Pedido");
+            Assert.Contains("Pedido pendiente", lNav.Texto);
+            lNav.Pulsar("Cancelar documento");
+            Assert.Equal("TmspPageVisita.aspx", lNav.Pagina);
+            Assert.DoesNotContain("Documentos", lNav.Texto);
+        }
+
+        [Fact]
+        public void ReemplazarImpuesto_RecalculaLosImpuestosDelPedido()
+        {
+            Navegador lNav = new Navegador();
+            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
+            lNav.Abrir("TmspPageCliente.aspx?Id=2&LeerBd=true&Modo=browse");
+            lNav.Pulsar("Nueva visita");
+            lNav.PulsarControl("lnkbtnNuevoPedido");
+            CapturarPartida(lNav, "aceite", "10");
+            Assert.Contains("$361.00 Impuestos 57.76", lNav.Texto);
+
+            //IVA 16% por IVA 8% frontera: 361.00 x 8% = 28.88
+            lNav.PulsarControl("lnkbtnReemplazarImp");
+            lNav.Enviar("drpdnImpSustituido", lNav.ValorOpcion("IVA 16%"), "drpdnImpSustituto", lNav.ValorOpcion("IVA 8% frontera"),
+                "btnAceptar", "Aceptar");
+            Assert.Contains("$361.00 Impuestos 28.88 Total $389.88", lNav.Texto);
         }
     }
 }

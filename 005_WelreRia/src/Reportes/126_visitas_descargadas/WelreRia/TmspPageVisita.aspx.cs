@@ -366,7 +366,7 @@ namespace WelreRia
             grdvwDocumentos.GridLines = GridLines.None;
 
             ButtonField vBtnDescripcion = new ButtonField();
-            vBtnDescripcion.CommandName = "SELECT";
+            vBtnDescripcion.CommandName = "Select";
             vBtnDescripcion.DataTextField = "DESCR_DOC";
             vBtnDescripcion.ItemStyle.HorizontalAlign = HorizontalAlign.Left;
             vBtnDescripcion.ItemStyle.CssClass = "ElemTablaEspDer";

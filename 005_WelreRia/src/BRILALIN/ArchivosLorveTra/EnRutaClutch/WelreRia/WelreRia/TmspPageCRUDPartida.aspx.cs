@@ -111,7 +111,7 @@ namespace WelreRia
             {
                 ButtonFieldSel = new ButtonField();
                 ButtonFieldSel.Text = "Sel";
-                ButtonFieldSel.CommandName = "SELECT";
+                ButtonFieldSel.CommandName = "Select";
                 grdvwPrecios.Columns.Add(ButtonFieldSel);
             }
             BoundField BoundFieldListaPrecios = new BoundField();
@@ -141,7 +141,7 @@ namespace WelreRia
 
             ButtonFieldSel = new ButtonField();
             ButtonFieldSel.Text = "Sel";
-            ButtonFieldSel.CommandName = "SELECT";
+            ButtonFieldSel.CommandName = "Select";
             grdvwPoliticasVol.Columns.Add(ButtonFieldSel);
 
             BoundField lBFNombre = new BoundField();
