@@ -80,6 +80,8 @@ namespace WelreRia.Tests
             lNav.PulsarControl("lnkbtnAnadirPartida");
             lNav.Enviar("usrctrlBuscador$txtbxDescripcion", "arroz", "usrctrlBuscador$rdbtnBusqueda", "NOMBRE",
                 "usrctrlBuscador$btnBuscar", "Buscar");
+            lNav.Enviar("txtbxCantidad", "", "btnGuardar", "Aceptar");
+            Assert.Contains("El campo Unidades no ha sido indicado.", lNav.Texto);
             //Se elige el precio de la primera lista (Lista, 25.00) en lugar del de Mayoreo
             lNav.Pulsar("Sel", "txtbxCantidad", "3");
             lNav.Enviar("txtbxCantidad", "3", "btnGuardar", "Aceptar");

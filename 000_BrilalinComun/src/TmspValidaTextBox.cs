@@ -62,14 +62,17 @@ namespace BrilalinComun
             throw new TmspException(AMensaje, 0, "TmspValidaTextBox");
         }
 
-        //Vacío: error salvo que el valor sea opcional
+        //Vacío: los números y fechas se leen después de validarlos, así que deben indicarse
         private bool ValidarVacio()
         {
-            if (Texto.Length > 0)
-                return false;
-            if (FCardinalidad == TmspCardinalityType.NOT_NULL || FCardinalidad == TmspCardinalityType.POSITIVE)
+            if (Texto.Length == 0)
                 Error("El campo " + FEtiqueta + " no ha sido indicado.");
-            return true;
+            return false;
+        }
+
+        private bool EsPositivo
+        {
+            get { return FCardinalidad == TmspCardinalityType.POSITIVE || FNaturaleza == TmspNaturalezaType.Positiva; }
         }
 
         public void ValidaInt()
@@ -79,7 +82,7 @@ namespace BrilalinComun
                 return;
             if (!int.TryParse(Texto, NumberStyles.Integer, CultureInfo.CurrentCulture, out lValor))
                 Error("El campo " + FEtiqueta + " debe ser un número entero.");
-            if (FCardinalidad == TmspCardinalityType.POSITIVE && lValor < 0)
+            if (EsPositivo && lValor < 0)
                 Error("El campo " + FEtiqueta + " debe ser positivo.");
         }
 
@@ -90,7 +93,7 @@ namespace BrilalinComun
                 return;
             if (!decimal.TryParse(Texto, NumberStyles.Number, CultureInfo.CurrentCulture, out lValor))
                 Error("El campo " + FEtiqueta + " debe ser un número.");
-            if (FCardinalidad == TmspCardinalityType.POSITIVE && lValor < 0)
+            if (EsPositivo && lValor < 0)
                 Error("El campo " + FEtiqueta + " debe ser positivo.");
         }
 
