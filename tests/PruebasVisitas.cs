@@ -49,5 +49,26 @@ namespace WelreRia.Tests
             Assert.Contains("Visita inefectiva", lNav.Texto);
             Assert.Contains("Observaciones Cerrado por inventario Razón Sin presupuesto", lNav.Texto);
         }
+
+        [Fact]
+        public void VisitaAClienteNuevo_PideSusDatosYLosPasaAlPedido()
+        {
+            Navegador lNav = new Navegador();
+            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
+            lNav.Abrir("TmspPageCliente.aspx?Id=5&LeerBd=true&Modo=browse");
+            lNav.Pulsar("Nueva visita");
+            Assert.Contains("Datos del cliente nuevo", lNav.Texto);
+            string[] lDatos = { "txtbxNombreCteNvo", "Tortillería Lupita", "txtbxContacto", "Lupita Rdz", "txtbxTelefono", "81 5555 1234",
+                "txtbxEmail", "lupita@correo.mx", "txtbxCalle", "Hidalgo 3", "txtbxReferencia", "Frente a la plaza",
+                "txtbxCiudad", "Monterrey", "txtbxCP", "64000", "txtbxRfcCurp", "" };
+
+            lNav.PulsarControl("lnkbtnNuevoPedido", lDatos);
+            Assert.Contains("El R.F.C. del cliente nuevo no ha sido indicado.", lNav.Texto);
+
+            lDatos[lDatos.Length - 1] = "LUPA800101AB1";
+            lNav.PulsarControl("lnkbtnNuevoPedido", lDatos);
+            Assert.Equal("TmspPagePedido.aspx", lNav.Pagina);
+            Assert.Contains("Cliente nuevo Contacto Tortillería Lupita", lNav.Texto);
+        }
     }
 }
