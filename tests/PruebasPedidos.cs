@@ -114,5 +114,28 @@ namespace WelreRia.Tests
                 "btnAceptar", "Aceptar");
             Assert.Contains("$361.00 Impuestos 28.88 Total $389.88", lNav.Texto);
         }
+
+        [Fact]
+        public void Partida_BuscaPorClaveMuestraExistenciasPorAlmacenYValidaUnidades()
+        {
+            Navegador lNav = new Navegador();
+            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
+            lNav.Abrir("TmspPageCliente.aspx?Id=2&LeerBd=true&Modo=browse");
+            lNav.Pulsar("Nueva visita");
+            lNav.PulsarControl("lnkbtnNuevoPedido");
+            lNav.PulsarControl("lnkbtnAnadirPartida");
+            lNav.Enviar("usrctrlBuscador$txtbxDescripcion", "ZZZ9", "usrctrlBuscador$rdbtnBusqueda", "CLAVE",
+                "usrctrlBuscador$btnBuscar", "Buscar");
+            Assert.Contains("No hay coincidencias con la búsqueda.", lNav.Texto);
+
+            lNav.Enviar("usrctrlBuscador$txtbxDescripcion", "ARR1", "usrctrlBuscador$rdbtnBusqueda", "CLAVE",
+                "usrctrlBuscador$btnBuscar", "Buscar");
+            //Arroz: 80 en el almacén del agente (Centro) y 30 en Norte
+            Assert.Contains("Arroz 1 kg", lNav.Texto);
+            Assert.Matches(@"Almacén Centro Disponible: \d+ Bolsa Almacén Existencia Almacén Norte 30 1 almacén", lNav.Texto);
+
+            lNav.Enviar("txtbxCantidad", "0", "btnGuardar", "Aceptar");
+            Assert.Contains("El campo Unidades debe estar entre", lNav.Texto);
+        }
     }
 }

@@ -7,7 +7,7 @@
   <asp:ListItem Value="CLAVE">Por clave</asp:ListItem>
 </asp:RadioButtonList>
 <div id="ResultadosBusqueda" runat="server">
-  <asp:Label ID="lblNoHayResultados" runat="server" CssClass="MensajeError" />
+  <asp:Label ID="lblNoHayResultados" runat="server" CssClass="MensajeError" Text="No hay coincidencias con la búsqueda." />
   <asp:GridView ID="grdvwResultados" runat="server" AllowPaging="true" PageSize="10" AutoGenerateColumns="false"
     OnRowCommand="grdvwResultados_RowCommand" OnPageIndexChanging="grdvwResultados_PageIndexChanging" />
   <asp:Button ID="btnCancelarInferior" runat="server" Text="Cancelar" OnClick="btnCancelarInferior_Click" CausesValidation="false" />
