@@ -103,8 +103,9 @@ namespace BrilalinComun
                 return;
             Conectar();
             FbTransactionOptions lOpciones = new FbTransactionOptions();
+            //ttRead no impide escribir: el código actualiza dentro de transacciones ttRead
             if (FTipoTransaccion == TmspTransactionType.ttRead)
-                lOpciones.TransactionBehavior = FbTransactionBehavior.Read | FbTransactionBehavior.ReadCommitted | FbTransactionBehavior.RecVersion | FbTransactionBehavior.NoWait;
+                lOpciones.TransactionBehavior = FbTransactionBehavior.Write | FbTransactionBehavior.ReadCommitted | FbTransactionBehavior.RecVersion | FbTransactionBehavior.NoWait;
             else
                 lOpciones.TransactionBehavior = FbTransactionBehavior.Write | FbTransactionBehavior.ReadCommitted | FbTransactionBehavior.RecVersion | FbTransactionBehavior.Wait;
             FTransaccion = FConexion.BeginTransaction(lOpciones);

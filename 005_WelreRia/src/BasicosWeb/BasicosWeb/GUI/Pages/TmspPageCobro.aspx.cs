@@ -23,7 +23,7 @@ namespace WelreRia
         public int MostrarGenerarTicket { get { return Request.QueryString["Modo"] != null && Request.QueryString["Modo"] == "browse" ? 1 : 0; } }
         public TmspBoPreferenciasCc.TmspEmitirCfdiDeLosCobros EmitirCfdiCobros
         {
-            get { return Session["PageCobro.EmitirCfdiCobros"] != null ? (TmspBoPreferenciasCc.TmspEmitirCfdiDeLosCobros)Session["PageCobro.EmitirCfdiCobros"] : TmspBoPreferenciasCc.TmspEmitirCfdiDeLosCobros.NoEmitir; }
+            get { return Session["PageCobro.EmitirCfdiCobros"] != null ? (TmspBoPreferenciasCc.TmspEmitirCfdiDeLosCobros)Session["PageCobro.EmitirCfdiCobros"] : TmspBoPreferenciasCc.TmspEmitirCfdiDeLosCobros.mtrDesactivado; }
             set {Session["PageCobro.EmitirCfdiCobros"] = value; }
         }
 
@@ -1038,7 +1038,7 @@ namespace WelreRia
         
         protected override void lstvwPartidas_ItemDataBound(object sender, ListViewItemEventArgs e)
         {
-            if (EmitirCfdiCobros == TmspBoPreferenciasCc.TmspEmitirCfdiDeLosCobros.Siempre)
+            if (EmitirCfdiCobros == TmspBoPreferenciasCc.TmspEmitirCfdiDeLosCobros.mtrActivado)
             {
                 HtmlGenericControl lDvPctjeDsctoPpagCargo = e.Item.FindControl("dvPctjeDsctoPpagCargo") as HtmlGenericControl;
                 HtmlGenericControl lDvDsctoAplicado = e.Item.FindControl("dvDsctoAplicado") as HtmlGenericControl;
