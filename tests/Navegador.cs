@@ -7,6 +7,8 @@ using System.Text;
 using System.Text.RegularExpressions;
 using System.Web;
 
+[assembly: Xunit.CollectionBehavior(DisableTestParallelization = true)]
+
 namespace WelreRia.Tests
 {
     /// <summary>
