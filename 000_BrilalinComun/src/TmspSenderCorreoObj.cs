@@ -49,6 +49,11 @@ namespace BrilalinComun
 
         public bool BorraArchivosAnexos { get; set; }
 
+        //Sin fábrica: el objeto que se envía ya es el correo
+        public TmspSenderCorreoObj()
+        {
+        }
+
         public TmspSenderCorreoObj(ImspFactoryCorreoObj AFactory)
         {
             FFactory = AFactory;
@@ -60,7 +65,7 @@ namespace BrilalinComun
 
         public void EnviarObjeto<T>(T AObjeto, ImspRemitenteCorreo ARemitente)
         {
-            ImspCorreoObj lCorreo = FFactory.GetInstancia(AObjeto);
+            ImspCorreoObj lCorreo = FFactory != null ? FFactory.GetInstancia(AObjeto) : (ImspCorreoObj)AObjeto;
             if (lCorreo.Destinatarios == null || lCorreo.Destinatarios.Count == 0)
                 throw new TmspException("No hay una dirección de correo válida para enviar el documento.",
                     (int)ECodigoErrorModulo.eErrorDatosIncompletos, "TmspSenderCorreoObj");

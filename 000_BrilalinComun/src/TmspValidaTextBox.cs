@@ -114,5 +114,31 @@ namespace BrilalinComun
             if (!DateTime.TryParseExact(Texto, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out lValor))
                 Error("El campo " + FEtiqueta + " no es una fecha válida (dd/mm/aaaa).");
         }
+
+        public void ValidaCadenaLongitud(int ALongitudMax)
+        {
+            if (ValidarVacio())
+                return;
+            if (Texto.Length > ALongitudMax)
+                Error("El campo " + FEtiqueta + " no debe tener más de " + ALongitudMax + " caracteres.");
+        }
+
+        public void ValidaFechaHora()
+        {
+            DateTime lValor;
+            if (ValidarVacio())
+                return;
+            if (!DateTime.TryParseExact(Texto, "dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out lValor))
+                Error("El campo " + FEtiqueta + " no es una fecha y hora válida (dd/mm/aaaa hh:mm).");
+        }
+
+        public void ValidaHora()
+        {
+            DateTime lValor;
+            if (ValidarVacio())
+                return;
+            if (!DateTime.TryParseExact(Texto, "HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out lValor))
+                Error("El campo " + FEtiqueta + " no es una hora válida (hh:mm).");
+        }
     }
 }
