@@ -60,10 +60,10 @@ namespace WelreRia.Tests
 
             lNav.Pulsar("Cobros");
             Assert.Contains("Papelería Sur 1 cobro", lNav.Texto);
-            lNav.Pulsar(Regex.Match(lNav.Texto, @"\d\d/[a-z]{3}/\d\d").Value);
+            lNav.Pulsar(Regex.Match(lNav.Texto, @"\d\d/[^/\s]+/\d\d(?!\d)").Value);
             Assert.Contains("Cobro aplicado", lNav.Texto);
             Assert.Contains("Importe $250.00 US$ Descuento 3.06 Referencia TR-1", lNav.Texto);
-            Assert.Contains("Venta VT105 05/", lNav.Texto);
+            Assert.Matches(@"Venta VT105 \S+ 100\.00 100\.00 Venta VT104", lNav.Texto);
             Assert.Matches(@"Venta VT104 \S+ 200\.00 150\.00 Por acreditar 0\.00", lNav.Texto);
             Assert.Matches(@"Enviado por correo el \S+ \S+ a compras@papeleriasur\.mx", lNav.Texto);
         }
