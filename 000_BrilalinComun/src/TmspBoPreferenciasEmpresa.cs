@@ -34,6 +34,7 @@ namespace BrilalinComun
         public bool AceptarPedidosParciales { get; set; }
         public bool AceptarPartidasParciales { get; set; }
         public bool IntegVeConIn { get; set; }
+        public decimal IvaTrasladadoCxc { get; set; }
 
         public TmspBoPreferenciasEmpresa() : this("Empresa")
         {
@@ -114,6 +115,7 @@ namespace BrilalinComun
             FBoPreferencias.AceptarPedidosParciales = TmspOpcion.OpcStrToBool(Leer("ACEPTAR_PEDIDOS_PARCIALES"));
             FBoPreferencias.AceptarPartidasParciales = TmspOpcion.OpcStrToBool(Leer("ACEPTAR_PARTIDAS_PARCIALES"));
             FBoPreferencias.IntegVeConIn = TmspOpcion.OpcStrToBool(Leer("INTEG_VE_CON_IN"));
+            FBoPreferencias.IvaTrasladadoCxc = TmspOpcion.OpcStrToDecimal(Leer("PCTJE_IVA_CXC"));
             FBoPreferencias.EsNuevo = false;
             FBoPreferencias.EsModificado = false;
         }

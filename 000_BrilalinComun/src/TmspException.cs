@@ -46,6 +46,17 @@ namespace BrilalinComun
     /// <summary>
     /// Error de la base de datos, levantado por TmspSesionBD.
     /// </summary>
+    /// <summary>
+    /// Error que regresa el Api Microsip.
+    /// </summary>
+    public class TmspExceptionApiMsp : TmspException
+    {
+        public TmspExceptionApiMsp(string AMensaje, int ACodigoError, string AReferencia)
+            : base(AMensaje, ACodigoError, AReferencia)
+        {
+        }
+    }
+
     public class TmspExceptionBaseDatos : TmspException
     {
         public TmspExceptionBaseDatos(string AMensaje, int ACodigoError, string AReferencia)

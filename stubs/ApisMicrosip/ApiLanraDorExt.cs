@@ -1,8 +1,8 @@
 /*
  * Stand-in del Api Microsip de Ventas (ApiLanraDorExt): la biblioteca nativa del fabricante no se
  * puede obtener. Este reemplazo hace el trabajo real sobre la base de datos de la empresa: crea el
- * pedido con su folio y sus renglones con descuentos, y calcula y guarda sus totales con el
- * procedimiento CALC_TOTALES_DOCTO_VE. Los mensajes de error son los del Api, que
+ * pedido o la factura con su folio y sus renglones con descuentos, y calcula y guarda sus totales con
+ * el procedimiento CALC_TOTALES_DOCTO_VE; la factura genera su cargo en Cuentas por cobrar. Los mensajes de error son los del Api, que
  * TmspApiLanraDorMensajes traduce.
  */
 using System;
@@ -29,6 +29,8 @@ namespace ApisMicrosip
 
         private class TPedido
         {
+            public string TipoDocto = "P";
+            public int DirCliId;
             public int DoctoId;
             public string Folio;
             public DateTime Fecha;
@@ -102,6 +104,54 @@ namespace ApisMicrosip
             string AFechaEntrega, string ATipoDscto, double ADscto, string AOrdenCompra, string ADescripcion, int AVendedorId,
             int AImpuestoSustituidoId, int AImpuestoSustitutoId, int AMonedaId)
         {
+            return NuevoDocto("P", AFecha, ASerieFolio, AClienteId, ADirCliId, AAlmacenId, AFechaEntrega, ATipoDscto, ADscto,
+                AOrdenCompra, ADescripcion, AVendedorId, AImpuestoSustituidoId, AImpuestoSustitutoId, AMonedaId);
+        }
+
+        //Factura en la moneda del cliente; fletes, otros cargos, comisión, condición de pago y parámetros
+        //adicionales no se registran
+        public static int NuevaFactura(string AFecha, string ASerieFolio, int AClienteId, int ADirCliId, int AAlmacenId,
+            string ATipoDscto, double ADscto, string AOrdenCompra, string ADescripcion, double AFletes, double AOtrosCargos,
+            double APctjeComisionVendedor, int ACondPagoId, int AVendedorId, int AImpuestoSustituidoId, int AImpuestoSustitutoId,
+            double AImporteAnticipo, string AFolioAnticipo, int AParametros)
+        {
+            object lMoneda;
+            try
+            {
+                lMoneda = Valor("SELECT MONEDA_ID FROM CLIENTES WHERE CLIENTE_ID = @ID", "@ID", AClienteId);
+            }
+            catch (Exception ex)
+            {
+                return Error(ex.Message);
+            }
+            if (lMoneda == null)
+                return Error("Cliente inexistente");
+            return NuevoDocto("F", AFecha, ASerieFolio, AClienteId, ADirCliId, AAlmacenId, AFecha, ATipoDscto, ADscto,
+                AOrdenCompra, ADescripcion, AVendedorId, AImpuestoSustituidoId, AImpuestoSustitutoId, Convert.ToInt32(lMoneda));
+        }
+
+        public static int DirClienteFactura(int ADirCliId)
+        {
+            if (FPedido == null)
+                return Error("No hay factura en proceso");
+            FPedido.DirCliId = ADirCliId;
+            return 0;
+        }
+
+        public static int RenglonFactura(int AArticuloId, double AUnidades, double APrecioUnitario, double APctjeDscto, string ANotas)
+        {
+            return RenglonPedidoDesctos(AArticuloId, AUnidades, APrecioUnitario, APctjeDscto, 0, 0, ANotas);
+        }
+
+        public static int AplicaFactura()
+        {
+            return AplicaPedido();
+        }
+
+        private static int NuevoDocto(string ATipoDocto, string AFecha, string ASerieFolio, int AClienteId, int ADirCliId, int AAlmacenId,
+            string AFechaEntrega, string ATipoDscto, double ADscto, string AOrdenCompra, string ADescripcion, int AVendedorId,
+            int AImpuestoSustituidoId, int AImpuestoSustitutoId, int AMonedaId)
+        {
             if (FPedido != null)
                 return Error("Documento en proceso");
             if (ApiMspBasicaExt.Transaccion(FDbVentas) == null)
@@ -110,7 +160,7 @@ namespace ApisMicrosip
             {
                 TPedido lPedido = new TPedido
                 {
-                    ClienteId = AClienteId, AlmacenId = AAlmacenId, MonedaId = AMonedaId, TipoDscto = ATipoDscto,
+                    TipoDocto = ATipoDocto, DirCliId = ADirCliId, ClienteId = AClienteId, AlmacenId = AAlmacenId, MonedaId = AMonedaId, TipoDscto = ATipoDscto,
                     Dscto = (decimal)ADscto, OrdenCompra = AOrdenCompra, Descripcion = ADescripcion, VendedorId = AVendedorId,
                     ImpuestoSustituidoId = AImpuestoSustituidoId, ImpuestoSustitutoId = AImpuestoSustitutoId
                 };
@@ -155,12 +205,12 @@ namespace ApisMicrosip
                     string lSerie = (ASerieFolio ?? string.Empty).Trim();
                     if (lSerie.Length == 0)
                         return Error("No se maneja consecutivo de folio sin serie");
-                    object lConsecutivo = Valor("SELECT CONSECUTIVO FROM FOLIOS_VENTAS WHERE TIPO_DOCTO = 'P' AND SERIE = @SERIE", "@SERIE", lSerie);
+                    object lConsecutivo = Valor("SELECT CONSECUTIVO FROM FOLIOS_VENTAS WHERE TIPO_DOCTO = @TIPO AND SERIE = @SERIE", "@TIPO", ATipoDocto, "@SERIE", lSerie);
                     if (lConsecutivo == null)
                         return Error("Serie de folio inexistente");
                     int lSiguiente = Convert.ToInt32(lConsecutivo) + 1;
-                    Comando("UPDATE FOLIOS_VENTAS SET CONSECUTIVO = @CONSECUTIVO WHERE TIPO_DOCTO = 'P' AND SERIE = @SERIE",
-                        "@CONSECUTIVO", lSiguiente, "@SERIE", lSerie).ExecuteNonQuery();
+                    Comando("UPDATE FOLIOS_VENTAS SET CONSECUTIVO = @CONSECUTIVO WHERE TIPO_DOCTO = @TIPO AND SERIE = @SERIE",
+                        "@CONSECUTIVO", lSiguiente, "@TIPO", ATipoDocto, "@SERIE", lSerie).ExecuteNonQuery();
                     lPedido.Folio = lSerie + lSiguiente.ToString().PadLeft(9 - lSerie.Length, '0');
                 }
 
@@ -238,10 +288,11 @@ namespace ApisMicrosip
             {
                 Comando("INSERT INTO DOCTOS_VE (DOCTO_VE_ID, TIPO_DOCTO, FOLIO, FECHA, HORA, CLIENTE_ID, ALMACEN_ID, MONEDA_ID, TIPO_CAMBIO, " +
                     "TIPO_DSCTO, DSCTO_PCTJE, DSCTO_IMPORTE, ESTATUS, ORDEN_COMPRA, FECHA_VIGENCIA_ENTREGA, DESCRIPCION, VENDEDOR_ID, " +
-                    "IMPUESTO_SUSTITUIDO_ID, IMPUESTO_SUSTITUTO_ID, USUARIO_CREADOR) VALUES (@ID, 'P', @FOLIO, @FECHA, CURRENT_TIME, @CLIENTE, " +
-                    "@ALMACEN, @MONEDA, @TIPO_CAMBIO, @TIPO_DSCTO, @DSCTO_PCTJE, @DSCTO_IMPORTE, 'P', @ORDEN_COMPRA, @FECHA_ENTREGA, @DESCRIPCION, " +
-                    "@VENDEDOR, @SUSTITUIDO, @SUSTITUTO, CURRENT_USER)",
-                    "@ID", FPedido.DoctoId, "@FOLIO", FPedido.Folio, "@FECHA", FPedido.Fecha, "@CLIENTE", FPedido.ClienteId,
+                    "IMPUESTO_SUSTITUIDO_ID, IMPUESTO_SUSTITUTO_ID, USUARIO_CREADOR, DIR_CLI_ID) VALUES (@ID, @TIPO, @FOLIO, @FECHA, CURRENT_TIME, @CLIENTE, " +
+                    "@ALMACEN, @MONEDA, @TIPO_CAMBIO, @TIPO_DSCTO, @DSCTO_PCTJE, @DSCTO_IMPORTE, @ESTATUS, @ORDEN_COMPRA, @FECHA_ENTREGA, @DESCRIPCION, " +
+                    "@VENDEDOR, @SUSTITUIDO, @SUSTITUTO, CURRENT_USER, @DIR_CLI)",
+                    "@ID", FPedido.DoctoId, "@TIPO", FPedido.TipoDocto, "@ESTATUS", FPedido.TipoDocto == "F" ? "N" : "P",
+                    "@DIR_CLI", FPedido.DirCliId == 0 ? (object)null : FPedido.DirCliId, "@FOLIO", FPedido.Folio, "@FECHA", FPedido.Fecha, "@CLIENTE", FPedido.ClienteId,
                     "@ALMACEN", FPedido.AlmacenId, "@MONEDA", FPedido.MonedaId, "@TIPO_CAMBIO", FPedido.TipoCambio, "@TIPO_DSCTO", FPedido.TipoDscto,
                     "@DSCTO_PCTJE", FPedido.TipoDscto == "P" ? FPedido.Dscto : 0m, "@DSCTO_IMPORTE", FPedido.TipoDscto == "I" ? FPedido.Dscto : 0m,
                     "@ORDEN_COMPRA", FPedido.OrdenCompra, "@FECHA_ENTREGA", FPedido.FechaEntrega, "@DESCRIPCION", FPedido.Descripcion,
@@ -265,6 +316,17 @@ namespace ApisMicrosip
                 }
                 using (FbCommand lTotales = Comando("SELECT IMPORTE_NETO FROM CALC_TOTALES_DOCTO_VE(@ID, 'S')", "@ID", FPedido.DoctoId))
                     lTotales.ExecuteScalar();
+                //La factura genera su cargo en Cuentas por cobrar, con el mismo folio, por el importe con impuestos
+                if (FPedido.TipoDocto == "F")
+                {
+                    int lCargoId = Convert.ToInt32(Valor("SELECT GEN_ID(ID_DOCTOS, 1) FROM RDB$DATABASE"));
+                    Comando("INSERT INTO DOCTOS_CC (DOCTO_CC_ID, CONCEPTO_CC_ID, FOLIO, NATURALEZA_CONCEPTO, FECHA, CLIENTE_ID, TIPO_CAMBIO, USUARIO_CREADOR) " +
+                        "SELECT @CARGO, (SELECT FIRST 1 CONCEPTO_CC_ID FROM CONCEPTOS_CC WHERE NATURALEZA = 'C' AND ID_INTERNO = 'V'), FOLIO, 'C', FECHA, " +
+                        "CLIENTE_ID, TIPO_CAMBIO, CURRENT_USER FROM DOCTOS_VE WHERE DOCTO_VE_ID = @ID", "@CARGO", lCargoId, "@ID", FPedido.DoctoId).ExecuteNonQuery();
+                    Comando("INSERT INTO IMPORTES_DOCTOS_CC (IMPTE_DOCTO_CC_ID, DOCTO_CC_ID, DOCTO_CC_ACR_ID, FECHA, TIPO_IMPTE, IMPORTE, IMPUESTO) " +
+                        "SELECT GEN_ID(ID_DOCTOS, 1), @CARGO, @CARGO, FECHA, 'C', IMPORTE_NETO, TOTAL_IMPUESTOS FROM DOCTOS_VE WHERE DOCTO_VE_ID = @ID",
+                        "@CARGO", lCargoId, "@ID", FPedido.DoctoId).ExecuteNonQuery();
+                }
                 ApiMspBasicaExt.TerminarTransaccion(FDbVentas, true);
                 FPedido = null;
                 return 0;

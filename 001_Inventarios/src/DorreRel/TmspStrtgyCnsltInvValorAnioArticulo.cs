@@ -279,7 +279,7 @@ namespace DorreRel
 
       string ValorTotalOExistencia;
       if (AConsInvValorAnio.TipoDatosConsulta
-        == TmspConsInvValorAnio.TmspDatosConsulta.dtscnsltImporte)
+        == TmspTiposComunesInventarios.TmspTipoDatosConsulta.tpdtscnsltValor)
       {
         ValorTotalOExistencia = "VALOR_TOTAL";
       }
@@ -321,7 +321,7 @@ namespace DorreRel
         != TmspConsInvValorAnio.TmspValuacionConsulta.vlcncnsltUtimoCosto)
       {
         if (AConsInvValorAnio.TipoDatosConsulta
-          == TmspConsInvValorAnio.TmspDatosConsulta.dtscnsltImporte)
+          == TmspTiposComunesInventarios.TmspTipoDatosConsulta.tpdtscnsltValor)
         {
           MyQuery.AppendLine("SELECT (SUM(B.ENTRADAS_COSTO)- ");
           MyQuery.AppendLine("SUM(B.SALIDAS_COSTO)) AS VALOR_TOTAL ");
@@ -351,7 +351,7 @@ namespace DorreRel
       else
       {
         if (AConsInvValorAnio.TipoDatosConsulta
-          == TmspConsInvValorAnio.TmspDatosConsulta.dtscnsltImporte)
+          == TmspTiposComunesInventarios.TmspTipoDatosConsulta.tpdtscnsltValor)
         {
           MyQuery.AppendLine("SELECT ((SUM(B.ENTRADAS_UNIDADES) - ");
           MyQuery.AppendLine("SUM(B.SALIDAS_UNIDADES)) *");

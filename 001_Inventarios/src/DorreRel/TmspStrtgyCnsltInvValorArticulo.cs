@@ -59,7 +59,7 @@ namespace DorreRel
 
       string ValorTotalOExistencia;
       if (AConsulta.TipoDatosConsulta
-        == TmspConsInvValor.TmspDatosConsulta.dtscnsltImporte)
+        == TmspTiposComunesInventarios.TmspTipoDatosConsulta.tpdtscnsltValor)
       {
         ValorTotalOExistencia = "VALOR_TOTAL";
       }

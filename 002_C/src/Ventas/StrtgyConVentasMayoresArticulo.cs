@@ -117,7 +117,7 @@ namespace LanraDor
             string NombreCampo = "VENTA_IMPORTE_PER1";
             switch (AConsulta.TipoDatosConsulta)
             {
-                case TmspTiposComunesVentas.TmspTipoDatosConsulta.tpdtscnsltEnMoneda:
+                case TmspTiposComunesVentas.TmspTipoDatosConsulta.tpdtscnsltImporte:
                     NombreCampo = "VENTA_IMPORTE_PER1";
                     break;
                 case TmspTiposComunesVentas.TmspTipoDatosConsulta.tpdtscnsltUnidades:

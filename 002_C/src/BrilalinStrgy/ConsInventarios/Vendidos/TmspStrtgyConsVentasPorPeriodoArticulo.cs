@@ -152,7 +152,7 @@ namespace LanraDor
 
             switch (AConsulta.TipoDatosConsulta)
             {
-                case TmspTiposComunesVentas.TmspTipoDatosConsulta.tpdtscnsltMontoVentas:
+                case TmspTiposComunesVentas.TmspTipoDatosConsulta.tpdtscnsltImporte:
                     vCampoDatoConsulta1 = "VENTA_IMPORTE_PER1";
                     vCampoDatoConsulta2 = "VENTA_IMPORTE_PER2";
                     break;
