@@ -1,0 +1,56 @@
+using System;
+using System.Data;
+using BrilalinComun;
+using DorreRel;
+using Xunit;
+
+namespace WelreRia.Tests
+{
+    /// <summary>
+    /// Consultas que ninguna página usa, llamadas como las llamaría su página, sobre la base de prueba
+    /// (DIR_DATOS) con la sesión de AGENTE1. Saldos de inventario de db/demo_empresa.sql: arroz (Granos)
+    /// 80 en Centro (1,800.00 - 360.00) y 30 en Norte (540.00), costo de las últimas entradas 18.00;
+    /// aceite (Aceites) 50 en Centro (1,500.00); refresco (Bebidas) 200 en Norte (2,400.00 - 400.00),
+    /// último costo 10.00.
+    /// </summary>
+    public class PruebasConsultas
+    {
+        static PruebasConsultas()
+        {
+            TmspParametrosDeSesion lParametros = new TmspParametrosDeSesion
+            {
+                Servidor = "localhost", DatabasePath = Environment.GetEnvironmentVariable("DIR_DATOS"), NombreBD = "Demo",
+                Usuario = "AGENTE1", Password = Navegador.Contrasena, RoleName = "USUARIO_ZENNEREX"
+            };
+            TmspListaSesionesBD lSesiones = new TmspListaSesionesBD();
+            lSesiones.ConfigurarSesiones(lParametros);
+            TmspStrgyVarGlobales.GetInstancia().ListaSesionesBD = lSesiones;
+            TmspStrgyVarGlobales.GetInstancia().Usuario = new TmspBoUsuario { Nombre = "AGENTE1" };
+        }
+
+        private static decimal Valor(DataRow ARenglon, string AColumna)
+        {
+            return Convert.ToDecimal(ARenglon[AColumna]);
+        }
+
+        [Fact]
+        public void ValorDeInventario_TotalYPorLineaAlUltimoCosto()
+        {
+            TmspConsInvValor lConsulta = new TmspConsInvValor { FechaFinal = DateTime.Today };
+            new TmspPersConsInvValor().ObtenerDatos(lConsulta);
+            //80 x 18 + 30 x 18 + 50 x 30 + 200 x 10
+            Assert.Equal(5480.00m, Valor(lConsulta.TblTotales.Rows[0], "VALOR_TOTAL_INVENTARIO"));
+
+            lConsulta = new TmspConsInvValor { FechaFinal = DateTime.Today, DesglosarResultados = true };
+            new TmspPersConsInvValor().ObtenerDatos(lConsulta);
+            Assert.Equal(3, lConsulta.TblDesglose.Rows.Count);
+            Assert.Equal("Aceites", lConsulta.TblDesglose.Rows[0]["DETALLE_NOMBRE"]);
+            Assert.Equal(1500.00m, Valor(lConsulta.TblDesglose.Rows[0], "VALOR_TOTAL"));
+            Assert.Equal("Bebidas", lConsulta.TblDesglose.Rows[1]["DETALLE_NOMBRE"]);
+            Assert.Equal(2000.00m, Valor(lConsulta.TblDesglose.Rows[1], "VALOR_TOTAL"));
+            Assert.Equal("Granos", lConsulta.TblDesglose.Rows[2]["DETALLE_NOMBRE"]);
+            Assert.Equal(1980.00m, Valor(lConsulta.TblDesglose.Rows[2], "VALOR_TOTAL"));
+            Assert.Equal(5480.00m, Valor(lConsulta.TblTotales.Rows[0], "VALOR_TOTAL_INVENTARIO"));
+        }
+    }
+}
