@@ -52,5 +52,23 @@ namespace WelreRia.Tests
             Assert.Equal(1980.00m, Valor(lConsulta.TblDesglose.Rows[2], "VALOR_TOTAL"));
             Assert.Equal(5480.00m, Valor(lConsulta.TblTotales.Rows[0], "VALOR_TOTAL_INVENTARIO"));
         }
+
+        [Fact]
+        public void ValorDeInventario_UnArticuloEnUnidadesPorAlmacen()
+        {
+            TmspConsInvValor lConsulta = new TmspConsInvValor
+            {
+                FechaFinal = DateTime.Today, ArticuloId = 1, DesglosarResultados = true,
+                TipoConsulta = TmspTiposComunesInventarios.TmspTipoConsultaInventarios.tpcnsltArticulo,
+                TipoDatosConsulta = TmspTiposComunesInventarios.TmspTipoDatosConsulta.tpdtscnsltUnidades
+            };
+            new TmspPersConsInvValor(new TmspStrtgyConsInvValorArticulo()).ObtenerDatos(lConsulta);
+            Assert.Equal(2, lConsulta.TblDesglose.Rows.Count);
+            Assert.Equal("Almacén Centro", lConsulta.TblDesglose.Rows[0]["DETALLE_NOMBRE"]);
+            Assert.Equal(80m, Valor(lConsulta.TblDesglose.Rows[0], "VALOR_TOTAL"));
+            Assert.Equal("Almacén Norte", lConsulta.TblDesglose.Rows[1]["DETALLE_NOMBRE"]);
+            Assert.Equal(30m, Valor(lConsulta.TblDesglose.Rows[1], "VALOR_TOTAL"));
+            Assert.Equal(110m, Valor(lConsulta.TblTotales.Rows[0], "VALOR_TOTAL_INVENTARIO"));
+        }
     }
 }
