@@ -70,5 +70,27 @@ namespace WelreRia.Tests
             Assert.Equal(30m, Valor(lConsulta.TblDesglose.Rows[1], "VALOR_TOTAL"));
             Assert.Equal(110m, Valor(lConsulta.TblTotales.Rows[0], "VALOR_TOTAL_INVENTARIO"));
         }
+
+        [Fact]
+        public void CarteraDeTodosLosClientes_EnPesosPorPeriodosDe30Dias()
+        {
+            //La Esperanza: 1,000.00 vencido hace 15 días, 290.00 a 10 días y 290.00 a 40 días;
+            //Farmacia del Centro: 750.00 a 20 días (sus cobros de las pruebas se cancelan)
+            ObdeBex.TmspConsCxCCartera lConsulta = new ObdeBex.TmspConsCxCCartera
+            {
+                FechaFinal = DateTime.Today, MonedaId = 1, DiasPeriodoVencido = 30, DiasPeriodoPorVencer = 30
+            };
+            new ObdeBex.TmspPersConsCxCCartera().ObtenerDatos(lConsulta);
+            DataRow lTotales = lConsulta.TblTotales.Rows[0];
+            Assert.Equal(2330.00m, Valor(lTotales, "SALDO_CXC"));
+            Assert.Equal(1000.00m, Valor(lTotales, "SALDO_VENCIDO"));
+            Assert.Equal(1330.00m, Valor(lTotales, "SALDO_X_VENCER"));
+            //1,000.00 x 100 / 2,330.00
+            Assert.Equal(42.92m, Math.Round(Valor(lTotales, "PERC_SALDO_VENCIDO"), 2));
+            DataRow lDesglose = lConsulta.TblDesglose.Rows[0];
+            Assert.Equal(1000.00m, Valor(lDesglose, "SALDO_VENCIDO_PER1"));
+            Assert.Equal(1040.00m, Valor(lDesglose, "SALDO_X_VENCER_PER1"));
+            Assert.Equal(290.00m, Valor(lDesglose, "SALDO_X_VENCER_PER2"));
+        }
     }
 }
