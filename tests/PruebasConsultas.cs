@@ -7,7 +7,7 @@ using Xunit;
 namespace WelreRia.Tests
 {
     /// <summary>
-    /// Consultas que ninguna página usa, llamadas como las llamaría su página, sobre la base de prueba
+    /// Consultas y facturas que ninguna página usa, llamadas como las llamaría su página, sobre la base de prueba
     /// (DIR_DATOS) con la sesión de AGENTE1. Saldos de inventario de db/demo_empresa.sql: arroz (Granos)
     /// 80 en Centro (1,800.00 - 360.00) y 30 en Norte (540.00), costo de las últimas entradas 18.00;
     /// aceite (Aceites) 50 en Centro (1,500.00); refresco (Bebidas) 200 en Norte (2,400.00 - 400.00),
@@ -74,11 +74,12 @@ namespace WelreRia.Tests
         [Fact]
         public void CarteraDeTodosLosClientes_EnPesosPorPeriodosDe30Dias()
         {
-            //La Esperanza: 1,000.00 vencido hace 15 días, 290.00 a 10 días y 290.00 a 40 días;
-            //Farmacia del Centro: 750.00 a 20 días (sus cobros de las pruebas se cancelan)
+            //Clientes del tipo 1: La Esperanza, 1,000.00 vencido hace 15 días, 290.00 a 10 días y 290.00 a
+            //40 días; Farmacia del Centro, 750.00 a 20 días (sus cobros de las pruebas se cancelan)
             ObdeBex.TmspConsCxCCartera lConsulta = new ObdeBex.TmspConsCxCCartera
             {
-                FechaFinal = DateTime.Today, MonedaId = 1, DiasPeriodoVencido = 30, DiasPeriodoPorVencer = 30
+                FechaFinal = DateTime.Today, MonedaId = 1, DiasPeriodoVencido = 30, DiasPeriodoPorVencer = 30,
+                FiltrarConsulta = true, TipoFiltro = ObdeBex.TmspConsCxCCartera.TmspFiltroConsulta.fltrcnsltTipoDeCliente, IdFiltro = 1
             };
             new ObdeBex.TmspPersConsCxCCartera().ObtenerDatos(lConsulta);
             DataRow lTotales = lConsulta.TblTotales.Rows[0];
@@ -91,6 +92,47 @@ namespace WelreRia.Tests
             Assert.Equal(1000.00m, Valor(lDesglose, "SALDO_VENCIDO_PER1"));
             Assert.Equal(1040.00m, Valor(lDesglose, "SALDO_X_VENCER_PER1"));
             Assert.Equal(290.00m, Valor(lDesglose, "SALDO_X_VENCER_PER2"));
+        }
+
+        [Fact]
+        public void Factura_ValidaSusDatosConLaRedaccionDeLaFactura()
+        {
+            LanraDor.TmspBoFactura lFactura = new LanraDor.TmspBoFactura("Empresa");
+            TmspException lError = Assert.ThrowsAny<TmspException>(() => lFactura.ValidarDatos());
+            Assert.Equal("El cliente de la factura no ha sido indicado.", lFactura.RedactarError(lError));
+
+            lFactura.Cliente.Id = 2;
+            lFactura.Cliente.Recuperar();
+            lError = Assert.ThrowsAny<TmspException>(() => lFactura.ValidarDatos());
+            Assert.Equal("La moneda de la factura no ha sido indicada.", lFactura.RedactarError(lError));
+        }
+
+        [Fact]
+        public void Factura_SeGuardaConSuFolioYSuCargo()
+        {
+            //Ferretería Norte: 10 bolsas de arroz a 25.00, sin impuestos
+            LanraDor.TmspBoFactura lFactura = new LanraDor.TmspBoFactura("Empresa");
+            lFactura.Cliente.Id = 3;
+            lFactura.Cliente.Recuperar();
+            lFactura.Serie = "FA";
+            lFactura.AlmacenId = 1;
+            lFactura.Fecha = DateTime.Today;
+            LanraDor.TmspBoPartidaVe lPartida = new LanraDor.TmspBoPartidaVe("Empresa");
+            lPartida.Articulo.Id = 1;
+            lPartida.Unidades = 10;
+            lPartida.PrecioUnitario = 25;
+            lPartida.PctjeDscto = 0;
+            lFactura.AddPartida(lPartida);
+            LanraDor.TmspPersFactura lPersistor = new LanraDor.TmspPersFactura(lFactura);
+            lPersistor.Guardar();
+            Assert.Equal("FA0000001", lPersistor.GetFolioDocto(lFactura.Id));
+            Assert.Equal(lFactura.Id, lPersistor.RecuperarIdFactura("FA0000001"));
+
+            //La factura generó su cargo en Cuentas por cobrar por 10 x 25.00
+            TmspSesionBD lSesion = TmspStrgyVarGlobales.GetInstancia().GetSesion("Empresa");
+            lSesion.SetQuery("SELECT SUM(I.IMPORTE + I.IMPUESTO) FROM DOCTOS_CC D JOIN IMPORTES_DOCTOS_CC I ON I.DOCTO_CC_ID = D.DOCTO_CC_ID " +
+                "WHERE D.FOLIO = 'FA0000001' AND D.CLIENTE_ID = 3 AND I.TIPO_IMPTE = 'C'");
+            Assert.Equal(250.00m, Convert.ToDecimal(lSesion.EjecutarQueryVista().Rows[0][0]));
         }
     }
 }
