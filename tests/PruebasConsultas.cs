@@ -26,6 +26,9 @@ namespace WelreRia.Tests
             lSesiones.ConfigurarSesiones(lParametros);
             TmspStrgyVarGlobales.GetInstancia().ListaSesionesBD = lSesiones;
             TmspStrgyVarGlobales.GetInstancia().Usuario = new TmspBoUsuario { Nombre = "AGENTE1" };
+            //Con System.Web cargado (las pruebas del sitio) Mono no lee el App.config de las pruebas
+            if (System.Configuration.ConfigurationManager.AppSettings["ClaveUsoCFDI"] == null)
+                System.Configuration.ConfigurationManager.AppSettings["ClaveUsoCFDI"] = "G03";
         }
 
         private static decimal Valor(DataRow ARenglon, string AColumna)
@@ -133,6 +136,24 @@ namespace WelreRia.Tests
             lSesion.SetQuery("SELECT SUM(I.IMPORTE + I.IMPUESTO) FROM DOCTOS_CC D JOIN IMPORTES_DOCTOS_CC I ON I.DOCTO_CC_ID = D.DOCTO_CC_ID " +
                 "WHERE D.FOLIO = 'FA0000001' AND D.CLIENTE_ID = 3 AND I.TIPO_IMPTE = 'C'");
             Assert.Equal(250.00m, Convert.ToDecimal(lSesion.EjecutarQueryVista().Rows[0][0]));
+        }
+
+        [Fact]
+        public void VentasPorPeriodo_TotalYPorLineaEnMonedaLocal()
+        {
+            //FV0000001 (hace 20 días): arroz 500.00 y aceite 380.00; FV0000002 (hace 10 días): refrescos
+            //US$ 100.00 x 17.50 = 1,750.00
+            LanraDor.TmspConsVentasPorPeriodo lConsulta = new LanraDor.TmspConsVentasPorPeriodo
+            {
+                TipoFiltroPeriodo = LanraDor.TmspConsVentasPorPeriodo.TmspPeriodoReporte.prdrprtOtro,
+                FechaInicial = DateTime.Today.AddDays(-30), FechaFinal = DateTime.Today.AddDays(-1), DesglosarResultados = true
+            };
+            new LanraDor.TmspPersConsVentasPorPeriodo().ObtenerDatos(lConsulta);
+            Assert.Equal(2630.00m, Valor(lConsulta.TblTotales.Rows[0], "VENTA_CANTIDAD_ACTUAL"));
+            System.Text.StringBuilder lLineas = new System.Text.StringBuilder();
+            foreach (DataRow lRenglon in lConsulta.TblDesglose.Rows)
+                lLineas.Append(lRenglon["NOMBRE"] + "=" + Valor(lRenglon, "VENTA_CANTIDAD_ACTUAL").ToString("0.00") + ";");
+            Assert.Equal("Aceites=380.00;Bebidas=1750.00;Granos=500.00;", lLineas.ToString());
         }
     }
 }
