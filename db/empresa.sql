@@ -1214,15 +1214,15 @@ BEGIN
 END^
 
 /* Ventas (facturas no canceladas) del periodo en moneda local, por línea (L), grupo de líneas (G),
-   tipo de cliente (T), zona de cliente (Z), almacén (a) o en un solo renglón (C). Venta neta (N) y
-   bruta (B) coinciden: no hay devoluciones. */
+   tipo de cliente (T), zona de cliente (Z), almacén (a), artículo (A) o cliente (C); se omiten los
+   renglones que no llegan a V_VENTA_MIN. Venta neta (N) y bruta (B) coinciden: no hay devoluciones. */
 CREATE PROCEDURE VENTA_DESGL_PER (V_FECHA_INI DATE, V_FECHA_FIN DATE, V_ALMACEN_ID INTEGER, V_TIPO_VENTA CHAR(1),
   V_VENTA_MIN NUMERIC(15,2), V_TIPO_DESGLOSE CHAR(1), V_PROCESO_ID INTEGER, V_INCL_PV CHAR(1))
 RETURNS (NOMBRE VARCHAR(100), VENTA_IMPORTE NUMERIC(15,2))
 AS
 BEGIN
   FOR SELECT CASE :V_TIPO_DESGLOSE WHEN 'L' THEN L.NOMBRE WHEN 'G' THEN G.NOMBRE WHEN 'T' THEN T.NOMBRE
-        WHEN 'Z' THEN Z.NOMBRE WHEN 'a' THEN AL.NOMBRE ELSE '' END,
+        WHEN 'Z' THEN Z.NOMBRE WHEN 'a' THEN AL.NOMBRE WHEN 'A' THEN A.NOMBRE WHEN 'C' THEN C.NOMBRE ELSE '' END,
       SUM(R.PRECIO_TOTAL_NETO * D.TIPO_CAMBIO)
       FROM DOCTOS_VE D JOIN DOCTOS_VE_DET R ON R.DOCTO_VE_ID = D.DOCTO_VE_ID
       JOIN ARTICULOS A ON A.ARTICULO_ID = R.ARTICULO_ID

@@ -155,5 +155,23 @@ namespace WelreRia.Tests
                 lLineas.Append(lRenglon["NOMBRE"] + "=" + Valor(lRenglon, "VENTA_CANTIDAD_ACTUAL").ToString("0.00") + ";");
             Assert.Equal("Aceites=380.00;Bebidas=1750.00;Granos=500.00;", lLineas.ToString());
         }
+
+        [Fact]
+        public void VentasMayores_ElClienteQueMasCompro()
+        {
+            LanraDor.TmspConsVentasMayores lConsulta = new LanraDor.TmspConsVentasMayores
+            {
+                TipoFiltroPeriodo = LanraDor.TmspConsVentasMayores.TmspPeriodoConsulta.prdcnsltOtro, NumMaximoElementos = 1,
+                FechaInicial = DateTime.Today.AddDays(-30), FechaFinal = DateTime.Today.AddDays(-1),
+                TipoDesglose = LanraDor.TmspConsVentasMayores.TmspDesgloseConsulta.dsglscnsltCliente
+            };
+            new LanraDor.TmspPersConsVentasMayores().ObtenerDatos(lConsulta);
+            //Papelería Sur 1,750.00 de 2,630.00: 1,750 x 100 / 2,630 = 66.54 %
+            Assert.Equal(1, lConsulta.TblDesglose.Rows.Count);
+            Assert.Equal("Papelería Sur", lConsulta.TblDesglose.Rows[0]["NOMBRE"]);
+            Assert.Equal(1750.00m, Valor(lConsulta.TblDesglose.Rows[0], "VENTA_CANTIDAD"));
+            Assert.Equal(2630.00m, Valor(lConsulta.TblTotales.Rows[0], "CANTIDAD_TOTAL"));
+            Assert.Equal(66.54m, Math.Round(Valor(lConsulta.TblTotales.Rows[0], "PERC"), 2));
+        }
     }
 }
