@@ -173,5 +173,23 @@ namespace WelreRia.Tests
             Assert.Equal(2630.00m, Valor(lConsulta.TblTotales.Rows[0], "CANTIDAD_TOTAL"));
             Assert.Equal(66.54m, Math.Round(Valor(lConsulta.TblTotales.Rows[0], "PERC"), 2));
         }
+
+        [Fact]
+        public void ArticuloYCliente_VentasDelPeriodoYValorDelInventario()
+        {
+            TmspArticuloVentas lVentasArroz = new TmspArticuloVentas(1) { FechaInicial = DateTime.Today.AddDays(-30), FechaFinal = DateTime.Today.AddDays(-1) };
+            new TmspPersArticuloVentas(lVentasArroz).Recuperar();
+            Assert.Equal(500.00m, lVentasArroz.ImporteVentas);
+
+            //Papelería Sur: US$ 100.00 x 17.50
+            ObdeBex.TmspClienteVentas lVentasCliente = new ObdeBex.TmspClienteVentas(4) { FechaInicial = DateTime.Today.AddDays(-30), FechaFinal = DateTime.Today.AddDays(-1) };
+            new ObdeBex.TmspPersClienteVentas(lVentasCliente).Recuperar();
+            Assert.Equal(1750.00m, lVentasCliente.ImporteVentas);
+
+            //Arroz: (80 + 30) x 18.00
+            TmspArticuloValorInv lValor = new TmspArticuloValorInv(1);
+            new TmspPersArticuloValorInv(lValor).Recuperar();
+            Assert.Equal(1980.00m, lValor.ValorInventario);
+        }
     }
 }
