@@ -26,6 +26,7 @@ namespace WelreRia.Tests
             lSesiones.ConfigurarSesiones(lParametros);
             TmspStrgyVarGlobales.GetInstancia().ListaSesionesBD = lSesiones;
             TmspStrgyVarGlobales.GetInstancia().Usuario = new TmspBoUsuario { Nombre = "AGENTE1" };
+            TmspStrgyVarGlobales.GetInstancia().SucursalId = 1;
             //Con System.Web cargado (las pruebas del sitio) Mono no lee el App.config de las pruebas
             if (System.Configuration.ConfigurationManager.AppSettings["ClaveUsoCFDI"] == null)
                 System.Configuration.ConfigurationManager.AppSettings["ClaveUsoCFDI"] = "G03";
@@ -190,6 +191,26 @@ namespace WelreRia.Tests
             TmspArticuloValorInv lValor = new TmspArticuloValorInv(1);
             new TmspPersArticuloValorInv(lValor).Recuperar();
             Assert.Equal(1980.00m, lValor.ValorInventario);
+        }
+
+        [Fact]
+        public void PrecioConImpuestos_DelAceiteConIva()
+        {
+            TmspBoArticulo lAceite = new TmspBoArticulo { Id = 2 };
+            //38.00 + 16 % = 44.08
+            Assert.Equal(44.08m, new LanraDor.TmspPrecioArticulo(lAceite).GetPrecioConImpuestos(38.00m, DateTime.Today));
+        }
+
+        [Fact]
+        public void Anticipo_SeparaElIvaSiElClienteCausaImpuestos()
+        {
+            ObdeBex.TmspBoCliente lCliente = new ObdeBex.TmspBoCliente();
+            lCliente.Id = 2;
+            lCliente.Recuperar();
+            //1,160.00 / 1.16 = 1,000.00 y 160.00 de IVA
+            ObdeBex.TmspAnticipo lAnticipo = new ObdeBex.TmspAnticipo(lCliente) { TotalAnticipo = 1160.00m };
+            Assert.Equal(1000.00m, lAnticipo.Importe);
+            Assert.Equal(160.00m, lAnticipo.Impuesto);
         }
     }
 }
