@@ -212,5 +212,22 @@ namespace WelreRia.Tests
             Assert.Equal(1000.00m, lAnticipo.Importe);
             Assert.Equal(160.00m, lAnticipo.Impuesto);
         }
+
+        [Fact]
+        public void Articulo_FactorDeVentaYRazonesDeSuspension()
+        {
+            //El refresco se vende por cajas de 24
+            LanraDor.TmspBoPedido lPedido = new LanraDor.TmspBoPedido();
+            decimal lFactor;
+            string lNivel;
+            Assert.False(lPedido.ValidaFactorVenta(3, 30, out lFactor, out lNivel));
+            Assert.Equal(24m, lFactor);
+            Assert.True(lPedido.ValidaFactorVenta(3, 48, out lFactor, out lNivel));
+
+            TmspBoArticulo lGalletas = new TmspBoArticulo { Id = 4 };
+            lGalletas.Recuperar();
+            Assert.Equal(new[] { "Artículo suspendido de compras y ventas.", "Producto retirado" },
+                new LanraDor.TmspRazonesSuspensionArticulo().RazonesSuspensionArticulo(lGalletas));
+        }
     }
 }
