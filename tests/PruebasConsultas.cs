@@ -229,5 +229,23 @@ namespace WelreRia.Tests
             Assert.Equal(new[] { "Artículo suspendido de compras y ventas.", "Producto retirado" },
                 new LanraDor.TmspRazonesSuspensionArticulo().RazonesSuspensionArticulo(lGalletas));
         }
+
+        [Fact]
+        public void BuscadorDeClientes_PorNombreYPorClave()
+        {
+            ObdeBex.TmspBuscadorClientes lBuscador = new ObdeBex.TmspBuscadorClientes { StringBusqueda = "farmacia" };
+            lBuscador.EjecutarBusqueda();
+            Assert.Equal(1, lBuscador.DtblBusqueda.Rows.Count);
+            Assert.Equal("Farmacia del Centro", lBuscador.DtblBusqueda.Rows[0]["NOMBRE"]);
+
+            lBuscador = new ObdeBex.TmspBuscadorClientes { StringBusqueda = "C001", EsBusquedaXClave = true };
+            lBuscador.EjecutarBusqueda();
+            Assert.Equal("Abarrotes La Esperanza", lBuscador.DtblBusqueda.Rows[0]["NOMBRE"]);
+
+            //Los dados de baja no aparecen
+            lBuscador = new ObdeBex.TmspBuscadorClientes { StringBusqueda = "tienda" };
+            lBuscador.EjecutarBusqueda();
+            Assert.Equal(0, lBuscador.DtblBusqueda.Rows.Count);
+        }
     }
 }
