@@ -247,5 +247,32 @@ namespace WelreRia.Tests
             lBuscador.EjecutarBusqueda();
             Assert.Equal(0, lBuscador.DtblBusqueda.Rows.Count);
         }
+
+        [Fact]
+        public void VentasPorPeriodo_DeUnArticuloYDeUnClientePorLinea()
+        {
+            LanraDor.TmspConsVentasPorPeriodo lArroz = new LanraDor.TmspConsVentasPorPeriodo
+            {
+                TipoFiltroPeriodo = LanraDor.TmspConsVentasPorPeriodo.TmspPeriodoReporte.prdrprtOtro, ArticuloId = 1,
+                FechaInicial = DateTime.Today.AddDays(-30), FechaFinal = DateTime.Today.AddDays(-1),
+                TipoConsulta = LanraDor.TmspTiposComunesVentas.TmspTipoConsultaVentas.tpcnsltArticulo
+            };
+            new LanraDor.TmspPersConsVentasPorPeriodo(new LanraDor.TmspStrtgyConsVentasPorPeriodoArticulo()).ObtenerDatos(lArroz);
+            Assert.Equal(500.00m, Valor(lArroz.TblTotales.Rows[0], "VENTA_CANTIDAD_ACTUAL"));
+
+            //La Esperanza: arroz (Granos) 500.00 y aceite (Aceites) 380.00
+            LanraDor.TmspConsVentasPorPeriodo lCliente = new LanraDor.TmspConsVentasPorPeriodo
+            {
+                TipoFiltroPeriodo = LanraDor.TmspConsVentasPorPeriodo.TmspPeriodoReporte.prdrprtOtro, ClienteId = 1,
+                FechaInicial = DateTime.Today.AddDays(-30), FechaFinal = DateTime.Today.AddDays(-1), DesglosarResultados = true,
+                TipoConsulta = LanraDor.TmspTiposComunesVentas.TmspTipoConsultaVentas.tpcnsltCliente
+            };
+            new LanraDor.TmspPersConsVentasPorPeriodo(new LanraDor.TmspStrtgyConsVentasPorPeriodoCliente()).ObtenerDatos(lCliente);
+            Assert.Equal(880.00m, Valor(lCliente.TblTotales.Rows[0], "VENTA_CANTIDAD_ACTUAL"));
+            System.Text.StringBuilder lLineas = new System.Text.StringBuilder();
+            foreach (DataRow lRenglon in lCliente.TblDesglose.Rows)
+                lLineas.Append(lRenglon["NOMBRE"] + "=" + Valor(lRenglon, "VENTA_CANTIDAD_ACTUAL").ToString("0.00") + ";");
+            Assert.Equal("Aceites=380.00;Granos=500.00;", lLineas.ToString());
+        }
     }
 }
