@@ -62,16 +62,12 @@ namespace ApisMicrosip
 
         private static FbCommand Comando(string ASql, params object[] AParametros)
         {
-            FbCommand lComando = new FbCommand(ASql, ApiMspBasicaExt.Conexion(FDbVentas), ApiMspBasicaExt.Transaccion(FDbVentas));
-            for (int i = 0; i < AParametros.Length; i += 2)
-                lComando.Parameters.AddWithValue((string)AParametros[i], AParametros[i + 1] ?? DBNull.Value);
-            return lComando;
+            return ApiMspBasicaExt.Comando(FDbVentas, ASql, AParametros);
         }
 
         private static object Valor(string ASql, params object[] AParametros)
         {
-            using (FbCommand lComando = Comando(ASql, AParametros))
-                return lComando.ExecuteScalar();
+            return ApiMspBasicaExt.Valor(FDbVentas, ASql, AParametros);
         }
 
         public static int veSetErrorHandling(int AMostrarErrores, int AFlags)

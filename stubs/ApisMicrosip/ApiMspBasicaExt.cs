@@ -39,6 +39,21 @@ namespace ApisMicrosip
             return null;
         }
 
+        //Comando en la transacción abierta de la base de datos; los parámetros van en pares nombre, valor
+        internal static FbCommand Comando(int ADbHandle, string ASql, params object[] AParametros)
+        {
+            FbCommand lComando = new FbCommand(ASql, Conexion(ADbHandle), Transaccion(ADbHandle));
+            for (int i = 0; i < AParametros.Length; i += 2)
+                lComando.Parameters.AddWithValue((string)AParametros[i], AParametros[i + 1] ?? DBNull.Value);
+            return lComando;
+        }
+
+        internal static object Valor(int ADbHandle, string ASql, params object[] AParametros)
+        {
+            using (FbCommand lComando = Comando(ADbHandle, ASql, AParametros))
+                return lComando.ExecuteScalar();
+        }
+
         internal static void TerminarTransaccion(int ADbHandle, bool AConfirmar)
         {
             for (int i = 0; i < FTransacciones.Count; i++)

@@ -51,16 +51,12 @@ namespace ApisMicrosip
 
         private static FbCommand Comando(string ASql, params object[] AParametros)
         {
-            FbCommand lComando = new FbCommand(ASql, ApiMspBasicaExt.Conexion(FDbCxc), ApiMspBasicaExt.Transaccion(FDbCxc));
-            for (int i = 0; i < AParametros.Length; i += 2)
-                lComando.Parameters.AddWithValue((string)AParametros[i], AParametros[i + 1] ?? DBNull.Value);
-            return lComando;
+            return ApiMspBasicaExt.Comando(FDbCxc, ASql, AParametros);
         }
 
         private static object Valor(string ASql, params object[] AParametros)
         {
-            using (FbCommand lComando = Comando(ASql, AParametros))
-                return lComando.ExecuteScalar();
+            return ApiMspBasicaExt.Valor(FDbCxc, ASql, AParametros);
         }
 
         private static int Entero(Dictionary<string, string> AParametros, string ANombre)
