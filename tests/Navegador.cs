@@ -121,6 +121,16 @@ namespace WelreRia.Tests
             return lOpcion.Groups[1].Value;
         }
 
+        //AGENTE1 abre una visita nueva desde la ficha del cliente
+        public static Navegador EnNuevaVisita(int AClienteId)
+        {
+            Navegador lNav = new Navegador();
+            lNav.IniciarSesion("AGENTE1", Contrasena);
+            lNav.Abrir("TmspPageCliente.aspx?Id=" + AClienteId + "&LeerBd=true&Modo=browse");
+            lNav.Pulsar("Nueva visita");
+            return lNav;
+        }
+
         public void IniciarSesion(string AUsuario, string AContrasena)
         {
             Abrir("TmspPageLogin.aspx");

@@ -13,10 +13,7 @@ namespace WelreRia.Tests
     {
         private static Navegador NuevoCobro()
         {
-            Navegador lNav = new Navegador();
-            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
-            lNav.Abrir("TmspPageCliente.aspx?Id=4&LeerBd=true&Modo=browse");
-            lNav.Pulsar("Nueva visita");
+            Navegador lNav = Navegador.EnNuevaVisita(4);
             lNav.PulsarControl("lnkbtnNuevoCobro");
             Assert.Contains("Cobro nuevo", lNav.Texto);
             return lNav;
@@ -71,10 +68,7 @@ namespace WelreRia.Tests
         [Fact]
         public void Cobro_LiquidaUnCargoConfirmaElRestoYSeCancelaEnLaVisita()
         {
-            Navegador lNav = new Navegador();
-            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
-            lNav.Abrir("TmspPageCliente.aspx?Id=2&LeerBd=true&Modo=browse");
-            lNav.Pulsar("Nueva visita");
+            Navegador lNav = Navegador.EnNuevaVisita(2);
             lNav.PulsarControl("lnkbtnNuevoCobro");
 
             //Farmacia del Centro: VT103 de 750.00; un cobro de 1,000.00 lo liquida y deja 250.00

@@ -21,10 +21,7 @@ namespace WelreRia.Tests
         [Fact]
         public void PedidoEnVisita_SeGuardaEnviaYConsulta()
         {
-            Navegador lNav = new Navegador();
-            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
-            lNav.Abrir("TmspPageCliente.aspx?Id=2&LeerBd=true&Modo=browse");
-            lNav.Pulsar("Nueva visita");
+            Navegador lNav = Navegador.EnNuevaVisita(2);
             lNav.PulsarControl("lnkbtnNuevoPedido");
             Assert.Contains("Pedido nuevo", lNav.Texto);
 
@@ -57,10 +54,7 @@ namespace WelreRia.Tests
         [Fact]
         public void PedidoEnDolares_ConvierteElPrecioConElTipoDeCambio()
         {
-            Navegador lNav = new Navegador();
-            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
-            lNav.Abrir("TmspPageCliente.aspx?Id=4&LeerBd=true&Modo=browse");
-            lNav.Pulsar("Nueva visita");
+            Navegador lNav = Navegador.EnNuevaVisita(4);
             lNav.PulsarControl("lnkbtnNuevoPedido");
 
             //Papelería Sur compra en dólares con la lista (40.00 pesos) al tipo de cambio 17.50
@@ -72,10 +66,7 @@ namespace WelreRia.Tests
         [Fact]
         public void PedidoConPrecioDeOtraLista_SeCancelaYSaleDeLaVisita()
         {
-            Navegador lNav = new Navegador();
-            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
-            lNav.Abrir("TmspPageCliente.aspx?Id=2&LeerBd=true&Modo=browse");
-            lNav.Pulsar("Nueva visita");
+            Navegador lNav = Navegador.EnNuevaVisita(2);
             lNav.PulsarControl("lnkbtnNuevoPedido");
             lNav.PulsarControl("lnkbtnAnadirPartida");
             lNav.Enviar("usrctrlBuscador$txtbxDescripcion", "arroz", "usrctrlBuscador$rdbtnBusqueda", "NOMBRE",
@@ -100,10 +91,7 @@ namespace WelreRia.Tests
         [Fact]
         public void ReemplazarImpuesto_RecalculaLosImpuestosDelPedido()
         {
-            Navegador lNav = new Navegador();
-            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
-            lNav.Abrir("TmspPageCliente.aspx?Id=2&LeerBd=true&Modo=browse");
-            lNav.Pulsar("Nueva visita");
+            Navegador lNav = Navegador.EnNuevaVisita(2);
             lNav.PulsarControl("lnkbtnNuevoPedido");
             CapturarPartida(lNav, "aceite", "10");
             Assert.Contains("$361.00 Impuestos 57.76", lNav.Texto);
@@ -118,10 +106,7 @@ namespace WelreRia.Tests
         [Fact]
         public void Partida_BuscaPorClaveMuestraExistenciasPorAlmacenYValidaUnidades()
         {
-            Navegador lNav = new Navegador();
-            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
-            lNav.Abrir("TmspPageCliente.aspx?Id=2&LeerBd=true&Modo=browse");
-            lNav.Pulsar("Nueva visita");
+            Navegador lNav = Navegador.EnNuevaVisita(2);
             lNav.PulsarControl("lnkbtnNuevoPedido");
             lNav.PulsarControl("lnkbtnAnadirPartida");
             lNav.Enviar("usrctrlBuscador$txtbxDescripcion", "ZZZ9", "usrctrlBuscador$rdbtnBusqueda", "CLAVE",

@@ -11,10 +11,7 @@ namespace WelreRia.Tests
         [Fact]
         public void VisitaInefectiva_SeGuardaConSuRazonYApareceEnLaLista()
         {
-            Navegador lNav = new Navegador();
-            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
-            lNav.Abrir("TmspPageCliente.aspx?Id=1&LeerBd=true&Modo=browse");
-            lNav.Pulsar("Nueva visita");
+            Navegador lNav = Navegador.EnNuevaVisita(1);
             Assert.Equal("TmspPageVisita.aspx", lNav.Pagina);
             Assert.Contains("Visita nueva", lNav.Texto);
 
@@ -53,10 +50,7 @@ namespace WelreRia.Tests
         [Fact]
         public void VisitaAClienteNuevo_PideSusDatosYLosPasaAlPedido()
         {
-            Navegador lNav = new Navegador();
-            lNav.IniciarSesion("AGENTE1", Navegador.Contrasena);
-            lNav.Abrir("TmspPageCliente.aspx?Id=5&LeerBd=true&Modo=browse");
-            lNav.Pulsar("Nueva visita");
+            Navegador lNav = Navegador.EnNuevaVisita(5);
             Assert.Contains("Datos del cliente nuevo", lNav.Texto);
             string[] lDatos = { "txtbxNombreCteNvo", "Tortillería Lupita", "txtbxContacto", "Lupita Rdz", "txtbxTelefono", "81 5555 1234",
                 "txtbxEmail", "lupita@correo.mx", "txtbxCalle", "Hidalgo 3", "txtbxReferencia", "Frente a la plaza",
