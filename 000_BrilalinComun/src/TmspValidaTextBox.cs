@@ -63,11 +63,10 @@ namespace BrilalinComun
         }
 
         //Vacío: los números y fechas se leen después de validarlos, así que deben indicarse
-        private bool ValidarVacio()
+        private void ValidarVacio()
         {
             if (Texto.Length == 0)
                 Error("El campo " + FEtiqueta + " no ha sido indicado.");
-            return false;
         }
 
         private bool EsPositivo
@@ -78,8 +77,7 @@ namespace BrilalinComun
         public void ValidaInt()
         {
             int lValor;
-            if (ValidarVacio())
-                return;
+            ValidarVacio();
             if (!int.TryParse(Texto, NumberStyles.Integer, CultureInfo.CurrentCulture, out lValor))
                 Error("El campo " + FEtiqueta + " debe ser un número entero.");
             if (EsPositivo && lValor < 0)
@@ -89,8 +87,7 @@ namespace BrilalinComun
         public void ValidaDouble()
         {
             decimal lValor;
-            if (ValidarVacio())
-                return;
+            ValidarVacio();
             if (!decimal.TryParse(Texto, NumberStyles.Number, CultureInfo.CurrentCulture, out lValor))
                 Error("El campo " + FEtiqueta + " debe ser un número.");
             if (EsPositivo && lValor < 0)
@@ -100,8 +97,7 @@ namespace BrilalinComun
         public void ValidaRango(decimal AMin, decimal AMax)
         {
             decimal lValor;
-            if (ValidarVacio())
-                return;
+            ValidarVacio();
             if (!decimal.TryParse(Texto, NumberStyles.Number, CultureInfo.CurrentCulture, out lValor) || lValor < AMin || lValor > AMax)
                 Error("El campo " + FEtiqueta + " debe estar entre " + AMin + " y " + AMax + ".");
         }
@@ -109,16 +105,14 @@ namespace BrilalinComun
         public void ValidaFecha()
         {
             DateTime lValor;
-            if (ValidarVacio())
-                return;
+            ValidarVacio();
             if (!DateTime.TryParseExact(Texto, "dd/MM/yyyy", CultureInfo.InvariantCulture, DateTimeStyles.None, out lValor))
                 Error("El campo " + FEtiqueta + " no es una fecha válida (dd/mm/aaaa).");
         }
 
         public void ValidaCadenaLongitud(int ALongitudMax)
         {
-            if (ValidarVacio())
-                return;
+            ValidarVacio();
             if (Texto.Length > ALongitudMax)
                 Error("El campo " + FEtiqueta + " no debe tener más de " + ALongitudMax + " caracteres.");
         }
@@ -126,8 +120,7 @@ namespace BrilalinComun
         public void ValidaFechaHora()
         {
             DateTime lValor;
-            if (ValidarVacio())
-                return;
+            ValidarVacio();
             if (!DateTime.TryParseExact(Texto, "dd/MM/yyyy HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out lValor))
                 Error("El campo " + FEtiqueta + " no es una fecha y hora válida (dd/mm/aaaa hh:mm).");
         }
@@ -135,8 +128,7 @@ namespace BrilalinComun
         public void ValidaHora()
         {
             DateTime lValor;
-            if (ValidarVacio())
-                return;
+            ValidarVacio();
             if (!DateTime.TryParseExact(Texto, "HH:mm", CultureInfo.InvariantCulture, DateTimeStyles.None, out lValor))
                 Error("El campo " + FEtiqueta + " no es una hora válida (hh:mm).");
         }
