@@ -9,7 +9,8 @@ namespace WelreRia.Tests
     /// <summary>
     /// Consultas y facturas que ninguna página usa, llamadas como las llamaría su página, sobre la base de prueba
     /// (DIR_DATOS) con la sesión de AGENTE1. Saldos de inventario de db/demo_empresa.sql: arroz (Granos)
-    /// 80 en Centro (1,800.00 - 360.00) y 30 en Norte (540.00), costo de las últimas entradas 18.00;
+    /// 80 en Centro (100 el mes pasado por 1,800.00, 20 salidas este mes por 360.00) y 30 en Norte (540.00),
+    /// costo de las últimas entradas 18.00;
     /// aceite (Aceites) 50 en Centro (1,500.00); refresco (Bebidas) 200 en Norte (2,400.00 - 400.00),
     /// último costo 10.00.
     /// </summary>
@@ -273,6 +274,138 @@ namespace WelreRia.Tests
             foreach (DataRow lRenglon in lCliente.TblDesglose.Rows)
                 lLineas.Append(lRenglon["NOMBRE"] + "=" + Valor(lRenglon, "VENTA_CANTIDAD_ACTUAL").ToString("0.00") + ";");
             Assert.Equal("Aceites=380.00;Granos=500.00;", lLineas.ToString());
+        }
+
+        [Fact]
+        public void ValorDeInventarioPorAnio_TodosAlUltimoCostoYUnArticuloEnUnidadesDeUnAlmacen()
+        {
+            //Con el año del mes pasado (en enero es el año anterior, que se consulta completo)
+            DateTime lMesPasado = DateTime.Today.AddMonths(-1);
+            bool lMismoAnio = lMesPasado.Year == DateTime.Today.Year;
+            TmspConsInvValorAnio lTodos = new TmspConsInvValorAnio { Anio = lMesPasado.Year };
+            new TmspPersConsInvValorAnio().ObtenerDatos(lTodos);
+            //El mes pasado solo había arroz: 100 x 18.00; este mes todo el inventario
+            Assert.Equal(1800.00m, Valor(lTodos.TblDesglose.Rows[lMesPasado.Month - 1], "VALOR_ACTUAL"));
+            Assert.Equal(lMismoAnio ? DateTime.Today.Month : 12, lTodos.TblDesglose.Rows.Count);
+            Assert.Equal(lMismoAnio ? 5480.00m : 1800.00m, Valor(lTodos.TblTotales.Rows[0], "VALOR_TOTAL_ACTUAL"));
+
+            TmspConsInvValorAnio lArroz = new TmspConsInvValorAnio
+            {
+                Anio = lMesPasado.Year, ArticuloId = 1, FiltrarConsulta = true, IdFiltro = 1,
+                TipoFiltro = TmspConsInvValorAnio.TmspFiltroConsulta.fltrcnsltAlmacen,
+                TipoConsulta = TmspTiposComunesInventarios.TmspTipoConsultaInventarios.tpcnsltArticulo,
+                TipoDatosConsulta = TmspTiposComunesInventarios.TmspTipoDatosConsulta.tpdtscnsltUnidades
+            };
+            new TmspPersConsInvValorAnio(new TmspStrtgyConsInvValorAnioArticulo()).ObtenerDatos(lArroz);
+            //Centro: 100 el mes pasado, 80 después de las 20 salidas de este mes
+            Assert.Equal(100m, Valor(lArroz.TblDesglose.Rows[lMesPasado.Month - 1], "VALOR_ACTUAL"));
+            Assert.Equal(lMismoAnio ? 80m : 100m, Valor(lArroz.TblTotales.Rows[0], "VALOR_TOTAL_ACTUAL"));
+        }
+
+        [Fact]
+        public void ComprasDeUnArticulo_DelPeriodoYSinArticulo()
+        {
+            //Arroz de este mes: 30 x 18.00 (las 100 bolsas del mes pasado quedan fuera)
+            TmspArticuloCompras lCompras = new TmspArticuloCompras(1) { FechaInicial = DateTime.Today.AddDays(1 - DateTime.Today.Day) };
+            new TmspPersArticuloCompras(lCompras).Recuperar();
+            Assert.Equal(540.00m, lCompras.ImporteCompras);
+
+            ApplicationException lError = Assert.Throws<ApplicationException>(() => new TmspPersArticuloCompras(new TmspArticuloCompras()).Recuperar());
+            Assert.Contains("no tiene un ID de artículo", lError.Message);
+        }
+
+        [Fact]
+        public void VentasPorAnio_DeUnTipoDeClienteDeUnArticuloYDeUnCliente()
+        {
+            //Con el año de cada factura (en enero caen en el año anterior, que se consulta completo)
+            DateTime lFecha1 = DateTime.Today.AddDays(-20), lFecha2 = DateTime.Today.AddDays(-10);
+            //Clientes del tipo 1: FV0000001 de La Esperanza, 880.00
+            LanraDor.TmspConsVentasAnio lTipo = new LanraDor.TmspConsVentasAnio
+            {
+                Anio = lFecha1.Year, FiltrarConsulta = true, IdFiltro = 1,
+                TipoFiltro = LanraDor.TmspConsVentasAnio.TmspFiltroConsulta.fltrcnsltTipoDeCliente
+            };
+            new LanraDor.TmspPersConsVentasAnio().ObtenerDatos(lTipo);
+            Assert.Equal(880.00m, Valor(lTipo.TblDesglose.Rows[lFecha1.Month - 1], "VENTA_CANTIDAD_ACTUAL"));
+            Assert.Equal(880.00m, Valor(lTipo.TblTotales.Rows[0], "VENTA_CANTIDAD_ACTUAL"));
+
+            //Refrescos en unidades: 100 en FV0000002
+            LanraDor.TmspConsVentasAnio lRefresco = new LanraDor.TmspConsVentasAnio
+            {
+                Anio = lFecha2.Year, ArticuloId = 3,
+                TipoConsulta = LanraDor.TmspTiposComunesVentas.TmspTipoConsultaVentas.tpcnsltArticulo,
+                TipoDatosConsulta = LanraDor.TmspTiposComunesVentas.TmspTipoDatosConsulta.tpdtscnsltUnidades
+            };
+            new LanraDor.TmspPersConsVentasAnio(new LanraDor.TmspStrtgyConsVentasAnioArticulo()).ObtenerDatos(lRefresco);
+            Assert.Equal(100m, Valor(lRefresco.TblDesglose.Rows[lFecha2.Month - 1], "VENTA_CANTIDAD_ACTUAL"));
+
+            //La Esperanza, solo la línea Aceites: 380.00
+            LanraDor.TmspConsVentasAnio lCliente = new LanraDor.TmspConsVentasAnio
+            {
+                Anio = lFecha1.Year, ClienteId = 1, FiltrarConsulta = true, IdFiltro = 2,
+                TipoFiltro = LanraDor.TmspConsVentasAnio.TmspFiltroConsulta.fltrcnsltLineaDeArticulos,
+                TipoConsulta = LanraDor.TmspTiposComunesVentas.TmspTipoConsultaVentas.tpcnsltCliente
+            };
+            new LanraDor.TmspPersConsVentasAnio(new LanraDor.TmspStrtgyConsVentasAnioCliente()).ObtenerDatos(lCliente);
+            Assert.Equal(380.00m, Valor(lCliente.TblDesglose.Rows[lFecha1.Month - 1], "VENTA_CANTIDAD_ACTUAL"));
+            Assert.Equal(380.00m, Valor(lCliente.TblTotales.Rows[0], "VENTA_CANTIDAD_ACTUAL"));
+        }
+
+        [Fact]
+        public void RazonesSuspensionCliente_EnLaRedaccionDeVentas()
+        {
+            //La Esperanza debe 1,000.00 vencidos hace 15 días (más de 10) y la acción 'C' le vende solo de contado
+            Assert.Equal(new[] { "Atraso mayor de 10 días (ventas sólo de contado)." }, RazonesVentas(1));
+            //Ferretería Norte está suspendida de ventas
+            Assert.Equal(new[] { "Cliente suspendido de ventas." }, RazonesVentas(3));
+        }
+
+        //Como el módulo de ventas: el cliente con las preferencias de ventas como políticas de crédito
+        private static System.Collections.Generic.List<string> RazonesVentas(int AClienteId)
+        {
+            LanraDor.TmspBoPreferenciasVe lPreferencias = new LanraDor.TmspBoPreferenciasVe();
+            lPreferencias.Recuperar();
+            ObdeBex.TmspBoCliente lCliente = new ObdeBex.TmspBoCliente { Id = AClienteId, StrategyPoliticasCredito = lPreferencias };
+            lCliente.Recuperar();
+            lCliente.CargarCargosyPlazos(null);
+            return new LanraDor.TmspRazonesSuspensionClienteVentas().RazonesSuspensionCliente(lCliente);
+        }
+
+        [Fact]
+        public void Factura_LecturasDeLaFacturaYDeSuCfdi()
+        {
+            LanraDor.TmspBoFactura lFactura = new LanraDor.TmspBoFactura("Empresa");
+            LanraDor.TmspPersFactura lPersistor = new LanraDor.TmspPersFactura(lFactura);
+            //FV0000001 de La Esperanza tiene su CFDI en el repositorio; FV0000002 de Papelería Sur no
+            var lFacturas = lPersistor.RecuperarFacturasPorUsuario(1);
+            Assert.Single(lFacturas);
+            Assert.Equal("FV0000001.xml", lFacturas[0].NombreArchivo);
+            Assert.Equal(940.80m, lFacturas[0].Importe);
+            Assert.Empty(lPersistor.RecuperarFacturasPorUsuario(4));
+            Assert.Equal("FV0000001.xml", lPersistor.RecuperarNombreXML("FV0000001"));
+            Assert.Contains("Total=\"940.80\"", new System.IO.StreamReader(lPersistor.RecuperarXMLFactura("FV0000001")).ReadToEnd());
+            Assert.True(lPersistor.CfdiCertificado(9001));
+            Assert.False(lPersistor.CfdiCertificado(9004));
+            Assert.Equal(1, lPersistor.RecuperarIdCliente(9001));
+
+            //Arroz 20 x 25.00 y aceite 10 x 40.00 - 5 %: 900.00 - 20.00 = 880.00; IVA del aceite 380.00 x 16 % = 60.80
+            var lTotales = lPersistor.RecuperarTotalesDocto(9001);
+            Assert.Equal(900.00m, lTotales["Subtotal"]);
+            Assert.Equal(20.00m, lTotales["Descuento"]);
+            Assert.Equal(880.00m, lTotales["Importe_Neto"]);
+            Assert.Equal(60.80m, lTotales["Impuestos"]);
+            Assert.Equal(940.80m, lTotales["Total_A_Pagar"]);
+            lPersistor.RecuperarImporteNetoFactura("FV0000001");
+            Assert.Equal(9001, lFactura.Id);
+            Assert.Equal(880.00m, lFactura.ImporteNeto);
+
+            //Clave SAT 02: cheque
+            lPersistor.RecuperarFormaCobro("02");
+            Assert.Equal(2, lFactura.FormaCobroId);
+            var lDelMes = new System.Collections.Generic.List<LanraDor.TmspBoFactura>();
+            DateTime lFecha = DateTime.Today.AddDays(-20);
+            lPersistor.RecuperarFoliosFacturas(lFecha.Year, lFecha.Month, lDelMes);
+            Assert.Contains(lDelMes, f => f.FolioJustificado == "FV0000001" && f.Fecha == lFecha);
         }
     }
 }

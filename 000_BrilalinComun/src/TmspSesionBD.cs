@@ -149,10 +149,15 @@ namespace BrilalinComun
         }
 
         //Consultas------------------------------
+        //La misma consulta otra vez conserva los parámetros ya dados (las consultas por semestre solo cambian las fechas)
         public void SetQuery(string ASql)
         {
             Conectar();
+            FbCommand lAnterior = FComando;
             FComando = new FbCommand(ASql, FConexion, FTransaccion);
+            if (lAnterior != null && lAnterior.CommandText == ASql)
+                foreach (FbParameter lParametro in lAnterior.Parameters)
+                    FComando.Parameters.AddWithValue(lParametro.ParameterName, lParametro.Value);
             FValoresRetorno.Clear();
         }
 
