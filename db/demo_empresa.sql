@@ -181,6 +181,8 @@ INSERT INTO RAZONES_VIS_INEF (RAZON_VIS_INEF_ID, NOMBRE, ES_PREDET) VALUES (2, '
 /* Los documentos de las visitas se envían por correo desde esta cuenta */
 INSERT INTO CUENTAS_CORREO (CUENTA_CORREO_ID, NOMBRE_REMITENTE, CORREO_REMITENTE) VALUES (1, 'Ventas Demo', 'ventas@demo.mx');
 INSERT INTO OPCIONES (LLAVE, NOMBRE, VALOR) VALUES ('\PreferenciasEmpresa\Administrador móvil', 'SMTP_MER_CUENTA_CORREO_ID', '1');
+/* Servidor de correo de la empresa (la página de correo lo pide; el sitio deja el correo en su carpeta de recogida) */
+INSERT INTO OPCIONES (LLAVE, NOMBRE, VALOR) VALUES ('\PreferenciasEmpresa', 'SMTP_HOST', 'localhost');
 INSERT INTO OPCIONES (LLAVE, NOMBRE, VALOR) VALUES ('\PreferenciasEmpresa\Administrador móvil', 'ENVIAR_CORREO_DOCS_VISITA', 'S');
 INSERT INTO OPCIONES (LLAVE, NOMBRE, VALOR_BLOB) VALUES ('\CuerposEmails', 'PED', 'Le enviamos anexo su pedido. Gracias por su preferencia.');
 INSERT INTO OPCIONES (LLAVE, NOMBRE, VALOR_BLOB) VALUES ('\CuerposEmails', 'CC_R', 'Le enviamos anexo el recibo de su pago. Gracias.');

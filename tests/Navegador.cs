@@ -70,13 +70,13 @@ namespace WelreRia.Tests
         //Pulsa el vínculo con el texto dado (LinkButton o botón de una cuadrícula)
         public void Pulsar(string ATexto, params string[] ANombresYValores)
         {
-            PulsarVinculo(@"[^&]*", @"\s*" + Regex.Escape(HttpUtility.HtmlEncode(ATexto)) + @"\s*", ATexto, ANombresYValores);
+            PulsarVinculo(@"[^&']*", @"\s*" + Regex.Escape(HttpUtility.HtmlEncode(ATexto)) + @"\s*", ATexto, ANombresYValores);
         }
 
         //Pulsa el LinkButton cuyo nombre termina en ANombre, sea cual sea su texto
         public void PulsarControl(string ANombre, params string[] ANombresYValores)
         {
-            PulsarVinculo(@"[^&]*\$" + Regex.Escape(ANombre), "[^<]*", ANombre, ANombresYValores);
+            PulsarVinculo(@"[^&']*\$" + Regex.Escape(ANombre), "[^<]*", ANombre, ANombresYValores);
         }
 
         //Envía los valores dados como postback automático del control ANombre (lista, casilla)
@@ -88,10 +88,10 @@ namespace WelreRia.Tests
             EnviarFormulario(lCampos);
         }
 
-        //Envía el __doPostBack del vínculo: objetivo y argumento
+        //Envía el __doPostBack del vínculo: objetivo y argumento (el calendario de Mono no codifica las comillas)
         private void PulsarVinculo(string AObjetivo, string ATexto, string ADescripcion, string[] ANombresYValores)
         {
-            Match lVinculo = Regex.Match(Html, @"<a [^>]*href=""javascript:__doPostBack\(&#39;(" + AObjetivo + @")&#39;,&#39;([^&]*)&#39;\)""[^>]*>" + ATexto + "</a>");
+            Match lVinculo = Regex.Match(Html, @"<a [^>]*href=""javascript:__doPostBack\((?:&#39;|')(" + AObjetivo + @")(?:&#39;|'),(?:&#39;|')([^&']*)(?:&#39;|')\)""[^>]*>" + ATexto + "</a>");
             Xunit.Assert.True(lVinculo.Success, "No está el vínculo " + ADescripcion);
             Dictionary<string, string> lCampos = Campos(ANombresYValores);
             lCampos["__EVENTTARGET"] = lVinculo.Groups[1].Value;
