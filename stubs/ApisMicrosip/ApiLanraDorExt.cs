@@ -170,8 +170,8 @@ namespace ApisMicrosip
                     return Error("Cliente inexistente");
                 if (Valor("SELECT ALMACEN_ID FROM ALMACENES WHERE ALMACEN_ID = @ID", "@ID", AAlmacenId) == null)
                     return Error("Almacén inexistente");
-                object lMonedaLocal = Valor("SELECT ES_MONEDA_LOCAL FROM MONEDAS WHERE MONEDA_ID = @ID", "@ID", AMonedaId);
-                if (lMonedaLocal == null)
+                object lMoneda = Valor("SELECT MONEDA_ID FROM MONEDAS WHERE MONEDA_ID = @ID", "@ID", AMonedaId);
+                if (lMoneda == null)
                     return Error("Moneda inexistente");
                 if (ATipoDscto != "P" && ATipoDscto != "I")
                     return Error("Tipo de descuento incorrecto");
@@ -210,15 +210,10 @@ namespace ApisMicrosip
                     lPedido.Folio = lSerie + lSiguiente.ToString().PadLeft(9 - lSerie.Length, '0');
                 }
 
-                lPedido.TipoCambio = 1;
-                if (Convert.ToString(lMonedaLocal) != "S")
-                {
-                    object lTipoCambio = Valor("SELECT FIRST 1 TIPO_CAMBIO FROM HISTORIA_CAMBIARIA WHERE MONEDA_ID = @ID AND FECHA <= @FECHA ORDER BY FECHA DESC",
-                        "@ID", AMonedaId, "@FECHA", lPedido.Fecha);
-                    if (lTipoCambio == null)
-                        return Error("Moneda inexistente");
-                    lPedido.TipoCambio = Convert.ToDecimal(lTipoCambio);
-                }
+                object lTipoCambio = Valor("SELECT TIPO_CAMBIO FROM GET_TIPO_CAMBIO(@ID, @FECHA)", "@ID", AMonedaId, "@FECHA", lPedido.Fecha);
+                if (lTipoCambio == null || lTipoCambio == DBNull.Value)
+                    return Error("Moneda inexistente");
+                lPedido.TipoCambio = Convert.ToDecimal(lTipoCambio);
                 lPedido.DoctoId = Convert.ToInt32(Valor("SELECT GEN_ID(ID_DOCTOS, 1) FROM RDB$DATABASE"));
                 FPedido = lPedido;
                 FUltimoDoctoId = lPedido.DoctoId;

@@ -75,10 +75,7 @@ namespace ApisMicrosip
         //Tipo de cambio de una moneda a la fecha; la moneda local vale 1
         private static decimal TipoCambio(int AMonedaId, DateTime AFecha)
         {
-            if (Convert.ToString(Valor("SELECT ES_MONEDA_LOCAL FROM MONEDAS WHERE MONEDA_ID = @ID", "@ID", AMonedaId)) == "S")
-                return 1;
-            object lTipoCambio = Valor("SELECT FIRST 1 TIPO_CAMBIO FROM HISTORIA_CAMBIARIA WHERE MONEDA_ID = @ID AND FECHA <= @FECHA ORDER BY FECHA DESC",
-                "@ID", AMonedaId, "@FECHA", AFecha.Date);
+            object lTipoCambio = Valor("SELECT TIPO_CAMBIO FROM GET_TIPO_CAMBIO(@ID, @FECHA)", "@ID", AMonedaId, "@FECHA", AFecha.Date);
             if (lTipoCambio == null || lTipoCambio == DBNull.Value)
                 throw new InvalidOperationException("No hay tipo de cambio de la moneda a la fecha");
             return Convert.ToDecimal(lTipoCambio);
