@@ -73,11 +73,11 @@ namespace BrilalinComun
 
         public decimal GetTipoCambio(DateTime AFecha)
         {
-            FSesionBD.SetQuery("SELECT FIRST 1 TIPO_CAMBIO FROM HISTORIA_CAMBIARIA WHERE MONEDA_ID = @MONEDA_ID AND FECHA <= @FECHA ORDER BY FECHA DESC");
+            FSesionBD.SetQuery("SELECT TIPO_CAMBIO FROM GET_TIPO_CAMBIO(@MONEDA_ID, @FECHA)");
             FSesionBD.SetQueryParamAsId("MONEDA_ID", FBoMoneda.Id);
             FSesionBD.SetQueryParam("FECHA", AFecha.Date);
             DataTable lTabla = FSesionBD.EjecutarQueryVista();
-            return lTabla.Rows.Count == 0 ? 0 : Convert.ToDecimal(lTabla.Rows[0][0]);
+            return lTabla.Rows.Count == 0 || lTabla.Rows[0][0] == DBNull.Value ? 0 : Convert.ToDecimal(lTabla.Rows[0][0]);
         }
     }
 }
