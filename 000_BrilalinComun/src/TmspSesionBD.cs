@@ -103,11 +103,9 @@ namespace BrilalinComun
                 return;
             Conectar();
             FbTransactionOptions lOpciones = new FbTransactionOptions();
-            //ttRead no impide escribir: el código actualiza dentro de transacciones ttRead
-            if (FTipoTransaccion == TmspTransactionType.ttRead)
-                lOpciones.TransactionBehavior = FbTransactionBehavior.Write | FbTransactionBehavior.ReadCommitted | FbTransactionBehavior.RecVersion | FbTransactionBehavior.NoWait;
-            else
-                lOpciones.TransactionBehavior = FbTransactionBehavior.Write | FbTransactionBehavior.ReadCommitted | FbTransactionBehavior.RecVersion | FbTransactionBehavior.Wait;
+            //ttRead no impide escribir (el código actualiza dentro de transacciones ttRead); solo no espera bloqueos
+            lOpciones.TransactionBehavior = FbTransactionBehavior.Write | FbTransactionBehavior.ReadCommitted | FbTransactionBehavior.RecVersion |
+                (FTipoTransaccion == TmspTransactionType.ttRead ? FbTransactionBehavior.NoWait : FbTransactionBehavior.Wait);
             FTransaccion = FConexion.BeginTransaction(lOpciones);
             FDuenoTransaccion = AOwner;
         }
