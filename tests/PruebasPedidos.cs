@@ -109,6 +109,7 @@ namespace WelreRia.Tests
             Navegador lNav = Navegador.EnNuevaVisita(2);
             lNav.PulsarControl("lnkbtnNuevoPedido");
             lNav.PulsarControl("lnkbtnAnadirPartida");
+            Assert.DoesNotContain("No hay coincidencias con la búsqueda.", lNav.Texto);
             lNav.Enviar("usrctrlBuscador$txtbxDescripcion", "ZZZ9", "usrctrlBuscador$rdbtnBusqueda", "CLAVE",
                 "usrctrlBuscador$btnBuscar", "Buscar");
             Assert.Contains("No hay coincidencias con la búsqueda.", lNav.Texto);

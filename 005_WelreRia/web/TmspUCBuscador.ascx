@@ -6,7 +6,7 @@
   <asp:ListItem Value="NOMBRE" Selected="True">Por nombre</asp:ListItem>
   <asp:ListItem Value="CLAVE">Por clave</asp:ListItem>
 </asp:RadioButtonList>
-<div id="ResultadosBusqueda" runat="server">
+<div id="ResultadosBusqueda" runat="server" visible="false">
   <asp:Label ID="lblNoHayResultados" runat="server" CssClass="MensajeError" Text="No hay coincidencias con la búsqueda." />
   <asp:GridView ID="grdvwResultados" runat="server" AllowPaging="true" PageSize="10" AutoGenerateColumns="false"
     OnRowCommand="grdvwResultados_RowCommand" OnPageIndexChanging="grdvwResultados_PageIndexChanging" />
