@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Configuration;
 using System.IO;
+using System.Net;
 using System.Net.Configuration;
 using System.Net.Mail;
 
@@ -105,6 +106,11 @@ namespace BrilalinComun
             {
                 lCliente.Host = lConfig.Network.Host;
                 lCliente.Port = lConfig.Network.Port;
+                lCliente.EnableSsl = lConfig.Network.EnableSsl;
+                if (lConfig.Network.DefaultCredentials)
+                    lCliente.UseDefaultCredentials = true;
+                else if (!string.IsNullOrEmpty(lConfig.Network.UserName))
+                    lCliente.Credentials = new NetworkCredential(lConfig.Network.UserName, lConfig.Network.Password);
             }
             return lCliente;
         }
