@@ -112,7 +112,8 @@ namespace BrilalinComun
 
         public void ValidaCadenaLongitud(int ALongitudMax)
         {
-            ValidarVacio();
+            if (FCardinalidad == TmspCardinalityType.NOT_NULL || FCardinalidad == TmspCardinalityType.POSITIVE)
+                ValidarVacio();
             if (Texto.Length > ALongitudMax)
                 Error("El campo " + FEtiqueta + " no debe tener más de " + ALongitudMax + " caracteres.");
         }
