@@ -64,7 +64,7 @@ namespace LanraDor
         void ProcesarDataTables(DataTable ATablaTotalesAct, DataTable ATablaDetalleAct, DataTable ATablaTotalesAnt,
             DataTable ATablaDetalleAnt, TmspConsVentasPorPeriodo AConsVentasPeriodo)
         {
-            if (ATablaDetalleAct == null) { ATablaDetalleAct = new DataTable(); }
+            if (ATablaDetalleAct == null) { ATablaDetalleAct = new DataTable(); ATablaDetalleAct.Columns.Add("NOMBRE", typeof(string)); }
             if (ATablaDetalleAnt == null) { ATablaDetalleAnt = new DataTable(); }
 
             decimal lMontoActual, lMontoAnterior = 0.0M;
@@ -201,7 +201,7 @@ namespace LanraDor
                     }
                 }
 
-                if (lTblTotales != null)
+                if (lTblTotales != null && lTblTotales.Rows.Count > 0)
                 {
                     if (decimal.Parse(lTblTotales.Rows[0]["VENTA_CANTIDAD_ACTUAL"].ToString()) != lTotActual ||
                        decimal.Parse(lTblTotales.Rows[0]["VENTA_CANTIDAD_ANTERIOR"].ToString()) != lTotAnterior)
