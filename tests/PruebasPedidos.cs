@@ -64,7 +64,7 @@ namespace WelreRia.Tests
         }
 
         [Fact]
-        public void PedidoConPrecioDeOtraLista_SeCancelaYSaleDeLaVisita()
+        public void PedidoConPrecioDeOtraLista_SeModificaSeCancelaYSaleDeLaVisita()
         {
             Navegador lNav = Navegador.EnNuevaVisita(2);
             lNav.PulsarControl("lnkbtnNuevoPedido");
@@ -83,6 +83,11 @@ namespace WelreRia.Tests
 
             lNav.Pulsar("Pedido");
             Assert.Contains("Pedido pendiente", lNav.Texto);
+            //Un pedido recién guardado que se modifica no es un duplicado de sí mismo
+            lNav.PulsarControl("lnkbtnModificar");
+            lNav.PulsarControl("lnkbtnGuardar", "txtbxOrdenCompra", "OC-77");
+            lNav.Pulsar("Pedido");
+            Assert.Contains("Orden de compra OC-77", lNav.Texto);
             lNav.Pulsar("Cancelar documento");
             Assert.Equal("TmspPageVisita.aspx", lNav.Pagina);
             Assert.DoesNotContain("Documentos", lNav.Texto);

@@ -424,9 +424,9 @@ namespace LanraDor
             {
                 for (int lIndex = 0; lIndex < lPedidos.Count; lIndex++)
                 {
-                    if (this.Cliente.Id == lPedidos[lIndex].Cliente.Id && this.VendedorId == lPedidos[lIndex].VendedorId)
+                    if (this.Cliente.Id == lPedidos[lIndex].Cliente.Id && this.VendedorId == lPedidos[lIndex].VendedorId && (this.EsNuevo || this.Id != lPedidos[lIndex].Id))
                     {
-                        if (this.Fecha.Date == lPedidos[lIndex].Fecha.Date)
+                        if (this.Fecha.Date == lPedidos[lIndex].Fecha.Date && this.ListaPartidas.Count == lPedidos[lIndex].ListaPartidas.Count)
                         {
                             // Hasta este punto existe ya un pedido del mismo cliente del mismo vendedor 
                             // en el día.
