@@ -162,6 +162,10 @@ namespace LanraDor
         {
           vntLimpArt.Impuesto = (TmspBoImpuesto)FListaImpuestos.GetByIndex(vntPosImp);
         }
+        else
+        {
+          continue;
+        }
         // si tipo de impuesto es edo. cuenta y se cobran impuestos
         // o si es de retenciones y se retienen impuestos
         // se agregan a la lista
