@@ -110,7 +110,7 @@ namespace LanraDor
         {
           foreach (DataRow LRow in LTable.Rows)
           {
-            TmspBoPedidoPartida LBoPedidoPartida = new TmspBoPedidoPartida(FBoPedido)
+            TmspBoPedidoPartida LBoPedidoPartida = new TmspBoPedidoPartida(APedido)
             {
               Id = TmspOpcion.OpcStrToInt(LRow["DOCTO_VE_DET_ID"].ToString())
             };
@@ -706,8 +706,8 @@ namespace LanraDor
         LEjecutor.Append("AND A.ESTATUS = 'P' ");
 
         FSesionBD.SetQuery(LEjecutor.ToString());
-        FSesionBD.SetQueryParam("FECHA_INICIO", AFechaInicio.Date.ToString());
-        FSesionBD.SetQueryParam("FECHA_FIN", AFechaFin.Date.ToString());
+        FSesionBD.SetQueryParam("FECHA_INICIO", AFechaInicio.Date);
+        FSesionBD.SetQueryParam("FECHA_FIN", AFechaFin.Date);
 
         DataTable LTabla = FSesionBD.EjecutarQueryVista();
 
