@@ -570,7 +570,7 @@ namespace LanraDor {
 
             var vReader = FSesionBD.EjecutarQuery();
             if (vReader.Read()) {
-               byte[] vByteText = System.Text.Encoding.Default.GetBytes(vReader["XML"].ToString());
+               byte[] vByteText = System.Text.Encoding.UTF8.GetBytes(vReader["XML"].ToString());
                vStreamXml = new MemoryStream();
                vStreamXml.Write(vByteText, 0, vByteText.Length);
                vStreamXml.Position = 0;
