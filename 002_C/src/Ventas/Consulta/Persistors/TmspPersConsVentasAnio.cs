@@ -87,7 +87,7 @@ namespace LanraDor
             {
                 ATablaTotales.Rows[0]["PERC"] = 0;
             }
-            else if (lVentaAnterior <= 0)
+            else if (Math.Round(lVentaAnterior, 0) <= 0)
             {
                 ATablaTotales.Rows[0]["PERC"] = "100.00";
             }
@@ -106,7 +106,7 @@ namespace LanraDor
             {
                 lVentaActual = TmspOpcion.OpcStrToDecimal(ATablaDetalle.Rows[i]["VENTA_CANTIDAD_ACTUAL"].ToString());
                 lVentaAnterior = TmspOpcion.OpcStrToDecimal(ATablaDetalle.Rows[i]["VENTA_CANTIDAD_ANTERIOR"].ToString());
-                if (lVentaActual > 0 && lVentaAnterior > 0)
+                if (lVentaActual > 0 && Math.Round(lVentaAnterior, 0) > 0)
                 {
                     ATablaDetalle.Rows[i]["PERC"] = ((Math.Round(lVentaActual, 0) - Math.Round(lVentaAnterior, 0)) * 100) / Math.Round(lVentaAnterior, 0);
                 }
