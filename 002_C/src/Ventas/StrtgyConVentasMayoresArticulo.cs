@@ -152,7 +152,7 @@ namespace LanraDor
             Sqls.AppendLine("FROM VENTA_ART_DESGL_2PER(@V_ARTICULO_ID, 0, @V_FECHA_INI,");
             Sqls.AppendLine("@V_FECHA_FIN, '01-01-1000' , NULL,");
             Sqls.AppendLine("@V_TIPO_VENTA, @V_TIPO_DESGLOSE, @V_INCL_PV)");
-            Sqls.AppendLine("ORDER BY VENTA_IMPORTE_PER1 DESC ");
+            Sqls.AppendLine("ORDER BY " + NombreCampo + " DESC ");
 
             ASesionBD.SetQuery(Sqls.ToString());
             ASesionBD.SetQueryParam("MAXIMO", (object) AConsulta.NumMaximoElementos);
