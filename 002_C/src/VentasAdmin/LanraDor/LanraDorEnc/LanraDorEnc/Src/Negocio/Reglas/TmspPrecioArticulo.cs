@@ -65,12 +65,7 @@ namespace LanraDor
         /// <returns>List.</returns>
         public List<TmspBoPrecio> ObtenerListasDePreciosDeSucursal(int AIdDeSucursal)
         {
-            if (FListaPrecios != null)
-            {
-                return FListaPrecios;
-            }
-
-            FListaPrecios = new List<TmspBoPrecio>();
+            List<TmspBoPrecio> vListaPreciosSucursal = new List<TmspBoPrecio>();
 
             try
             {
@@ -93,17 +88,17 @@ namespace LanraDor
                             vBoPrecio.Recuperar(vListaPrecio[vIdxPrecio], false);
                             vBo.PrecioEmpresa = vBoPrecio;
                             vBo.Recuperar(false);
-                            FListaPrecios.Add(vBo);
+                            vListaPreciosSucursal.Add(vBo);
                         }
                     }
                     vIdxPrecio++;
                 }
 
-                return FListaPrecios;
+                return vListaPreciosSucursal;
             }
             catch (TmspException)
             {
-                return FListaPrecios;
+                return vListaPreciosSucursal;
             }
         }
 
