@@ -497,7 +497,7 @@ namespace CyteMex.Pages
                 grupo_paginas_actual = Decimal.Truncate(grupo_paginas_actual) + 1;
             }
             
-            TotalPaginas = FDataPager.TotalRowCount / FDataPager.PageSize;
+            TotalPaginas = Decimal.Ceiling((decimal)FDataPager.TotalRowCount / FDataPager.PageSize);
             
             grupo_ultimas_paginas = TotalPaginas / FNumPaginasXGpo;
             
