@@ -54,7 +54,7 @@ namespace ObdeBex
                             }
                             else
                             {
-                                if (LLinea.Contains(AIdOficionaRegional.ToString()))
+                                if (LLinea[1] == AIdOficionaRegional.ToString())
                                 {
                                     LZonaClienteId = Convert.ToInt32(LLinea[0]);
                                     break;
