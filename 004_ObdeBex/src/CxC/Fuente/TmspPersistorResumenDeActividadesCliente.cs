@@ -57,6 +57,7 @@ namespace ObdeBex
             FSesionBD = ASesion;
             FBoResumenActCli = AResumenActCli;
             FBoPrefEmpresa = new TmspBoPreferenciasEmpresa(ASesion);
+            FBoPrefEmpresa.Recuperar(false);
         }
        
         #endregion Constructores
