@@ -123,7 +123,7 @@ namespace ObdeBex
         public TmspBoFormaCobroCC(string ASesion)
         {
             this.Persistor = new TmspPersistorFormaCobroCC(this, ASesion);
-            this.CrearObjetosEmbebidos();
+            this.CrearObjetosEmbebidos(ASesion);
             this.Inicializar();
             this.FDescripcionSingular = "forma de cobro";
             this.FDescripcionPlural = "formas de cobro";
