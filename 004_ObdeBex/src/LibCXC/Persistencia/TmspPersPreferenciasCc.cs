@@ -38,7 +38,7 @@ namespace ObdeBex
 		public override void Recuperar()
 		{
 
-			TmspPersistorOpcion vPersistor = new TmspPersistorOpcion(TmspStrgyVarGlobales.GetInstancia().GetSesion("Empresa"));
+			TmspPersistorOpcion vPersistor = new TmspPersistorOpcion(FSesionBD);
 
 			TmspOpcion vOpcion = new TmspOpcion("\\CuerposEmails", "CC_R");
 			vPersistor.Recuperar(vOpcion);
