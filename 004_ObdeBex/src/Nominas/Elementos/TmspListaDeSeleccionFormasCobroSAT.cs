@@ -21,11 +21,11 @@ namespace ObdeBex
             get
             {
                 string vSentSql =
-                    "SELECT A.* FROM SAT_FORMA_PAGO A WHERE ";
+                    "SELECT A.* FROM SAT_FORMA_PAGO A ";
 
                 if (FListaFiltros.Values.Count > 0)
                 {
-                    vSentSql = vSentSql + " A.BANCARIZADO = '" + (((string)FListaFiltros.Values[0]) ?? "").Replace("'", "''") + "'";
+                    vSentSql = vSentSql + " WHERE A.BANCARIZADO = '" + (((string)FListaFiltros.Values[0]) ?? "").Replace("'", "''") + "'";
 
                     if (FListaFiltros.Values.Count > 1)
                     {
