@@ -92,7 +92,7 @@ namespace ObdeBex
 
                 FSesionBD.CommitTransaction(this);
             }
-            catch (ApplicationException)
+            catch (Exception)
             {
 
                 FSesionBD.RollbackTransaction(this);
