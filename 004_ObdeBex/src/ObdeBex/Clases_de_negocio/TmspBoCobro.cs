@@ -820,7 +820,7 @@ namespace ObdeBex
         else
         {
           decimal FactorDsctoPPag;
-          if ((this.Fecha > Partida.FechaDsctoCargo) || !this.Concepto.AplicaDsctoxPPago)
+          if ((this.Fecha.Date > Partida.FechaDsctoCargo.Date) || !this.Concepto.AplicaDsctoxPPago)
           {
             FactorDsctoPPag = 0;
           }
