@@ -474,8 +474,7 @@ namespace ObdeBex
 
         public void ValidarExistenciaDeNombreDeCliente()
         {
-            var wmspPersistorCte = new TmspPersistorCliente(this);
-            wmspPersistorCte.SetSesion("EmpresaBrilalin");
+            var wmspPersistorCte = (TmspPersistorCliente)this.Persistor;
 
             if (wmspPersistorCte.ExisteClienteNombre())
                 throw new TmspException(cClienteExistenteNombre, 0, "");
@@ -483,8 +482,7 @@ namespace ObdeBex
 
         public void ValidarExistenciaDeRFCDeCliente()
         {
-            var wmspPersistorCte = new TmspPersistorCliente(this);
-            wmspPersistorCte.SetSesion("EmpresaBrilalin");
+            var wmspPersistorCte = (TmspPersistorCliente)this.Persistor;
 
             if (wmspPersistorCte.ExisteClienteRfc())
                 throw new TmspException(cClienteExistenteRFC, 0, "");
