@@ -1282,6 +1282,7 @@ namespace WelreRia
                     AListaSelFormasCobro.DatosSelector.Rows[i].Delete();
                 }
             }
+            AListaSelFormasCobro.DatosSelector.AcceptChanges();
         }
 
         private void ConfigurarFormasCobro(Boolean AAsignarPredeterminada)
@@ -1347,7 +1348,10 @@ namespace WelreRia
                     TmspPersClientePreferencias lPersFormCobClte = new TmspPersClientePreferencias(lPrefForCobCte);
                     lPersFormCobClte.Recuperar();
 
-                    this.drpdwnFormaCobro.SelectedValue = lPrefForCobCte.IdFormaCobroPreferencia.ToString(System.Globalization.CultureInfo.CurrentCulture);
+                    if (lPrefForCobCte.IdFormaCobroPreferencia != 0)
+                    {
+                        this.drpdwnFormaCobro.SelectedValue = lPrefForCobCte.IdFormaCobroPreferencia.ToString(System.Globalization.CultureInfo.CurrentCulture);
+                    }
                 }
                 else
                 {
@@ -1420,7 +1424,7 @@ namespace WelreRia
                         drpdwnCuentaBancaria.SelectedValue = lCuentaBanIdPref.ToString(System.Globalization.CultureInfo.CurrentCulture);
                     }
                 }
-                else
+                else if (lBoCobro.CuentaBanId != 0)
                 {
                     drpdwnCuentaBancaria.SelectedValue = lBoCobro.CuentaBanId.ToString(System.Globalization.CultureInfo.CurrentCulture);
                 }
@@ -1511,7 +1515,7 @@ namespace WelreRia
                     txtbxCuentaOrigen.Text = lClientePrefs.NumCuentaPago;
 
                 }
-                else
+                else if (lBoCobro.BancoOrigenId != 0)
                 {
                     drpdwnBancoOrigen.SelectedValue = lBoCobro.BancoOrigenId.ToString(System.Globalization.CultureInfo.CurrentCulture);
                 }
