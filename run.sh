@@ -5,7 +5,7 @@
 set -e
 MODO="${1:-start}"
 RAIZ="$(cd "$(dirname "$0")" && pwd)"
-WEB="$RAIZ/005_WelreRia/web"
+WEB="$RAIZ/web"
 DATOS_RAIZ=/var/lib/firebird/3.0/data/zennerex
 TRABAJO="$RAIZ/.run"
 CONTRASENA_DEMO=zennerex

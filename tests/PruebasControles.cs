@@ -16,7 +16,7 @@ namespace WelreRia.Tests
         [Fact]
         public void ControlesSinPagina_SeHospedanYHacenSuTrabajo()
         {
-            string lWeb = Path.Combine(Raiz, "005_WelreRia", "web");
+            string lWeb = Path.Combine(Raiz, "web");
             string lPagina = Path.Combine(lWeb, "PaginaControles.aspx");
             File.Copy(Path.Combine(Raiz, "tests", "PaginaControles.aspx"), lPagina, true);
             try
