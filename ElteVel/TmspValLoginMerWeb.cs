@@ -86,7 +86,7 @@ namespace ElteVel
         }
 
         /// <summary>
-        /// Valida varias cosas del agente y sus series de pedidos Dev#154
+        /// Valida varias cosas del agente y sus series de pedidos
         /// <list>
         /// <item>Verifica que su almacén esté asignado a una sucursal.</item>
         /// <item>Verifica que tenga acceso a la sucursal del almacén para el que trabaja.</item>
@@ -111,7 +111,7 @@ namespace ElteVel
         /// Valida que el concepto de ningún sistema esté asignado con folio manual, si ese fuera el caso
         /// el agente podrá hacer su captura de cobros, pero no podrá realizar la transmisión de los mismos. Este procedimiento 
         /// solo aplica para agentes que registren cobros, se seguirá tomando la serie de la sucursal para efectos de control
-        /// de sucursales. Dev#154.
+        /// de sucursales.
         /// </summary>
         public void EjecutarValidacionesCobros()
         {
