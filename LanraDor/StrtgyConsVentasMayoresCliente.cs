@@ -126,11 +126,11 @@ namespace LanraDor
             SqlsTotales.AppendLine("@V_FECHA_FIN, '01-01-1000' , NULL, ");
             SqlsTotales.AppendLine("@V_TIPO_VENTA, 'C', @V_INCL_PV)");
                 ASesionBD.SetQuery(SqlsTotales.ToString());
-                ASesionBD.SetQueryParam("V_CLIENTE_ID",(object) AConsulta.ClienteId);
-                ASesionBD.SetQueryParam("V_FECHA_INI", (object) FechaInicial);
-                ASesionBD.SetQueryParam("V_FECHA_FIN", (object) FechaFinal);
-                ASesionBD.SetQueryParam("V_TIPO_VENTA", (object) TipoVenta);
-                ASesionBD.SetQueryParam("V_INCL_PV", (object) DatosPdV);
+                ASesionBD.SetQueryParam("V_CLIENTE_ID",AConsulta.ClienteId);
+                ASesionBD.SetQueryParam("V_FECHA_INI", FechaInicial);
+                ASesionBD.SetQueryParam("V_FECHA_FIN", FechaFinal);
+                ASesionBD.SetQueryParam("V_TIPO_VENTA", TipoVenta);
+                ASesionBD.SetQueryParam("V_INCL_PV", DatosPdV);
                 AConsulta.TblTotales = ASesionBD.EjecutarQueryVista();
 
             
@@ -142,13 +142,13 @@ namespace LanraDor
             Sqls.AppendLine("ORDER BY VENTA_IMPORTE_PER1 DESC ");
 
             ASesionBD.SetQuery(Sqls.ToString());
-            ASesionBD.SetQueryParam("MAXIMO", (object) AConsulta.NumMaximoElementos);
-            ASesionBD.SetQueryParam("V_CLIENTE_ID", (object) AConsulta.ClienteId);
-            ASesionBD.SetQueryParam("V_FECHA_INI", (object)FechaInicial);
-            ASesionBD.SetQueryParam("V_FECHA_FIN", (object)FechaFinal);
-            ASesionBD.SetQueryParam("V_TIPO_VENTA", (object)TipoVenta);
-            ASesionBD.SetQueryParam("V_TIPO_DESGLOSE", (object)TipoDesglose);
-            ASesionBD.SetQueryParam("V_INCL_PV", (object)DatosPdV);
+            ASesionBD.SetQueryParam("MAXIMO", AConsulta.NumMaximoElementos);
+            ASesionBD.SetQueryParam("V_CLIENTE_ID", AConsulta.ClienteId);
+            ASesionBD.SetQueryParam("V_FECHA_INI", FechaInicial);
+            ASesionBD.SetQueryParam("V_FECHA_FIN", FechaFinal);
+            ASesionBD.SetQueryParam("V_TIPO_VENTA", TipoVenta);
+            ASesionBD.SetQueryParam("V_TIPO_DESGLOSE", TipoDesglose);
+            ASesionBD.SetQueryParam("V_INCL_PV", DatosPdV);
 
             AConsulta.TblDesglose = ASesionBD.EjecutarQueryVista();
            

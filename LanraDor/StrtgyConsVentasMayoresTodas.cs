@@ -125,14 +125,14 @@ namespace LanraDor
             SqlsTotales.AppendLine("FROM VENTA_DESGL_PER(@V_FECHA_INI,@V_FECHA_FIN,@V_ALMACEN_ID,@V_TIPO_VENTA,@V_VENTA_MIN,");
             SqlsTotales.AppendLine("@V_TIPO_DESGLOSE, @V_PROCESO_ID,@V_INCL_PV) A ");
                 ASesionBD.SetQuery(SqlsTotales.ToString());
-                ASesionBD.SetQueryParam("V_FECHA_INI",(object) FechaInicial);
-                ASesionBD.SetQueryParam("V_FECHA_FIN", (object) FechaFinal);
-                ASesionBD.SetQueryParam("V_ALMACEN_ID", (object) 0);
-                ASesionBD.SetQueryParam("V_TIPO_VENTA", (object) TipoVenta);
-                ASesionBD.SetQueryParam("V_VENTA_MIN", (object) 0);
-                ASesionBD.SetQueryParam("V_TIPO_DESGLOSE", (object) "C");
-                ASesionBD.SetQueryParam("V_PROCESO_ID", (object) ProcesoId);
-                ASesionBD.SetQueryParam("V_INCL_PV", (object) DatosPdV);
+                ASesionBD.SetQueryParam("V_FECHA_INI",FechaInicial);
+                ASesionBD.SetQueryParam("V_FECHA_FIN", FechaFinal);
+                ASesionBD.SetQueryParam("V_ALMACEN_ID", 0);
+                ASesionBD.SetQueryParam("V_TIPO_VENTA", TipoVenta);
+                ASesionBD.SetQueryParam("V_VENTA_MIN", 0);
+                ASesionBD.SetQueryParam("V_TIPO_DESGLOSE", "C");
+                ASesionBD.SetQueryParam("V_PROCESO_ID", ProcesoId);
+                ASesionBD.SetQueryParam("V_INCL_PV", DatosPdV);
                 AConsulta.TblTotales = ASesionBD.EjecutarQueryVista();
             ProcesoId = GetReporteId(ASesionBD);
             Sqls.AppendLine("SELECT FIRST @MAXIMO NOMBRE, COALESCE(VENTA_IMPORTE, 0.0) AS VENTA_CANTIDAD,");
@@ -142,15 +142,15 @@ namespace LanraDor
             Sqls.AppendLine("@V_TIPO_DESGLOSE, @V_PROCESO_ID,@V_INCL_PV) A");
             Sqls.AppendLine("ORDER BY VENTA_IMPORTE DESC ");
             ASesionBD.SetQuery(Sqls.ToString());
-            ASesionBD.SetQueryParam("MAXIMO", (object) AConsulta.NumMaximoElementos);
-            ASesionBD.SetQueryParam("V_FECHA_INI", (object)FechaInicial);
-            ASesionBD.SetQueryParam("V_FECHA_FIN", (object)FechaFinal);
-            ASesionBD.SetQueryParam("V_ALMACEN_ID", (object)0);
-            ASesionBD.SetQueryParam("V_TIPO_VENTA", (object)TipoVenta);
-            ASesionBD.SetQueryParam("V_VENTA_MIN", (object)0);
-            ASesionBD.SetQueryParam("V_TIPO_DESGLOSE", (object)TipoDesglose);
-            ASesionBD.SetQueryParam("V_PROCESO_ID", (object)ProcesoId);
-            ASesionBD.SetQueryParam("V_INCL_PV", (object)DatosPdV);
+            ASesionBD.SetQueryParam("MAXIMO", AConsulta.NumMaximoElementos);
+            ASesionBD.SetQueryParam("V_FECHA_INI", FechaInicial);
+            ASesionBD.SetQueryParam("V_FECHA_FIN", FechaFinal);
+            ASesionBD.SetQueryParam("V_ALMACEN_ID", 0);
+            ASesionBD.SetQueryParam("V_TIPO_VENTA", TipoVenta);
+            ASesionBD.SetQueryParam("V_VENTA_MIN", 0);
+            ASesionBD.SetQueryParam("V_TIPO_DESGLOSE", TipoDesglose);
+            ASesionBD.SetQueryParam("V_PROCESO_ID", ProcesoId);
+            ASesionBD.SetQueryParam("V_INCL_PV", DatosPdV);
             AConsulta.TblDesglose = ASesionBD.EjecutarQueryVista();
 
         }

@@ -157,28 +157,28 @@ namespace LanraDor
             }
 
             ASesionBD.SetQuery(Sqls.ToString());
-            ASesionBD.SetQueryParam("V_FECHA_INI", (object) FechaInicialSemestre1);
-            ASesionBD.SetQueryParam("V_FECHA_FIN", (object) FechaFinalSemestre1);
-            ASesionBD.SetQueryParam("V_ALMACEN_ID", (object) 0);
-            ASesionBD.SetQueryParam("V_TIPO_VENTA", (object) TipoVenta);
-            ASesionBD.SetQueryParam("V_TIPO_DESGLOSE", (object) TipoDesglose);
-            ASesionBD.SetQueryParam("V_INCL_PV", (object) DatosPdV);
+            ASesionBD.SetQueryParam("V_FECHA_INI", FechaInicialSemestre1);
+            ASesionBD.SetQueryParam("V_FECHA_FIN", FechaFinalSemestre1);
+            ASesionBD.SetQueryParam("V_ALMACEN_ID", 0);
+            ASesionBD.SetQueryParam("V_TIPO_VENTA", TipoVenta);
+            ASesionBD.SetQueryParam("V_TIPO_DESGLOSE", TipoDesglose);
+            ASesionBD.SetQueryParam("V_INCL_PV", DatosPdV);
             if (AConsulta.FiltrarConsulta)
-                ASesionBD.SetQueryParam("V_ELEMENTO", (object) AConsulta.IdFiltro);
+                ASesionBD.SetQueryParam("V_ELEMENTO", AConsulta.IdFiltro);
 
             TblDetalleActualSemestre1 = ASesionBD.EjecutarQueryVista();
 
             if (FechaActual.Month > 6)
             {
                 ASesionBD.SetQuery(Sqls.ToString());
-                ASesionBD.SetQueryParam("V_FECHA_INI", (object)FechaInicialSemestre2);
-                ASesionBD.SetQueryParam("V_FECHA_FIN", (object)FechaFinalSemestre2);
-                ASesionBD.SetQueryParam("V_ALMACEN_ID", (object)0);
-                ASesionBD.SetQueryParam("V_TIPO_VENTA", (object)TipoVenta);
-                ASesionBD.SetQueryParam("V_TIPO_DESGLOSE", (object)TipoDesglose);
-                ASesionBD.SetQueryParam("V_INCL_PV", (object)DatosPdV);
+                ASesionBD.SetQueryParam("V_FECHA_INI", FechaInicialSemestre2);
+                ASesionBD.SetQueryParam("V_FECHA_FIN", FechaFinalSemestre2);
+                ASesionBD.SetQueryParam("V_ALMACEN_ID", 0);
+                ASesionBD.SetQueryParam("V_TIPO_VENTA", TipoVenta);
+                ASesionBD.SetQueryParam("V_TIPO_DESGLOSE", TipoDesglose);
+                ASesionBD.SetQueryParam("V_INCL_PV", DatosPdV);
                 if (AConsulta.FiltrarConsulta)
-                    ASesionBD.SetQueryParam("V_ELEMENTO", (object)AConsulta.IdFiltro);
+                    ASesionBD.SetQueryParam("V_ELEMENTO", AConsulta.IdFiltro);
 
                 TblDetalleActualSemestre2 = ASesionBD.EjecutarQueryVista();
 
@@ -186,28 +186,28 @@ namespace LanraDor
             if (AConsulta.CompararAnioAnterior)
             {
                 ASesionBD.SetQuery(Sqls.ToString());
-                ASesionBD.SetQueryParam("V_FECHA_INI", (object)FechaInicialAnterior);
-                ASesionBD.SetQueryParam("V_FECHA_FIN", (object)FechaFinalAnteriorSemestre1);
-                ASesionBD.SetQueryParam("V_ALMACEN_ID", (object)0);
-                ASesionBD.SetQueryParam("V_TIPO_VENTA", (object)TipoVenta);
-                ASesionBD.SetQueryParam("V_TIPO_DESGLOSE", (object)TipoDesglose);
-                ASesionBD.SetQueryParam("V_INCL_PV", (object)DatosPdV);
+                ASesionBD.SetQueryParam("V_FECHA_INI", FechaInicialAnterior);
+                ASesionBD.SetQueryParam("V_FECHA_FIN", FechaFinalAnteriorSemestre1);
+                ASesionBD.SetQueryParam("V_ALMACEN_ID", 0);
+                ASesionBD.SetQueryParam("V_TIPO_VENTA", TipoVenta);
+                ASesionBD.SetQueryParam("V_TIPO_DESGLOSE", TipoDesglose);
+                ASesionBD.SetQueryParam("V_INCL_PV", DatosPdV);
                 if (AConsulta.FiltrarConsulta)
-                    ASesionBD.SetQueryParam("V_ELEMENTO", (object)AConsulta.IdFiltro);
+                    ASesionBD.SetQueryParam("V_ELEMENTO", AConsulta.IdFiltro);
 
                 TblDetalleAnteriorSemestre1 = ASesionBD.EjecutarQueryVista();
 
                 if (FechaActual.Month > 6)
                 {
                     ASesionBD.SetQuery(Sqls.ToString());
-                    ASesionBD.SetQueryParam("V_FECHA_INI", (object)FechaFinalAnteriorSemestre2);
-                    ASesionBD.SetQueryParam("V_FECHA_FIN", (object)FechaFinalAnterior);
-                    ASesionBD.SetQueryParam("V_ALMACEN_ID", (object)0);
-                    ASesionBD.SetQueryParam("V_TIPO_VENTA", (object)TipoVenta);
-                    ASesionBD.SetQueryParam("V_TIPO_DESGLOSE", (object)TipoDesglose);
-                    ASesionBD.SetQueryParam("V_INCL_PV", (object)DatosPdV);
+                    ASesionBD.SetQueryParam("V_FECHA_INI", FechaFinalAnteriorSemestre2);
+                    ASesionBD.SetQueryParam("V_FECHA_FIN", FechaFinalAnterior);
+                    ASesionBD.SetQueryParam("V_ALMACEN_ID", 0);
+                    ASesionBD.SetQueryParam("V_TIPO_VENTA", TipoVenta);
+                    ASesionBD.SetQueryParam("V_TIPO_DESGLOSE", TipoDesglose);
+                    ASesionBD.SetQueryParam("V_INCL_PV", DatosPdV);
                     if (AConsulta.FiltrarConsulta)
-                        ASesionBD.SetQueryParam("V_ELEMENTO", (object)AConsulta.IdFiltro);
+                        ASesionBD.SetQueryParam("V_ELEMENTO", AConsulta.IdFiltro);
 
                     TblDetalleAnteriorSemestre2 = ASesionBD.EjecutarQueryVista();
                 }
