@@ -9,7 +9,7 @@ namespace DorreRel
 
 		public TmspPersArticuloVentas(TmspArticuloVentas AArticuloVentas)
         {
-            FSesionBD = TmspStrgyVarGlobales.GetInstancia().GetSesion((string)"Empresa");
+            FSesionBD = TmspStrgyVarGlobales.GetInstancia().GetSesion("Empresa");
 			ArticuloVentas = AArticuloVentas;
 		}
 
@@ -34,7 +34,7 @@ namespace DorreRel
 			try
 			{
                 FSesionBD.SetTransactionType(TmspCommon.TmspTransactionType.ttFirebirdSnapShotTable, false);
-                FSesionBD.StartTransaction((TmspPersistor)this);
+                FSesionBD.StartTransaction(this);
 
                 StringBuilder Query = new StringBuilder();
               
@@ -65,11 +65,11 @@ namespace DorreRel
                 dbReader.Close();
 
                 //commit de la transaccion
-                FSesionBD.CommitTransaction((TmspPersistor)this);
+                FSesionBD.CommitTransaction(this);
 			}
 			catch (ApplicationException)
 			{
-				FSesionBD.RollbackTransaction((TmspPersistor)this);
+				FSesionBD.RollbackTransaction(this);
 				throw;
 			}
 		}

@@ -11,7 +11,7 @@ namespace DorreRel
 
 		public TmspPersArticuloCompras(TmspArticuloCompras AArticuloCompras)
         {
-            FSesionBD = TmspStrgyVarGlobales.GetInstancia().GetSesion((string)"Empresa");
+            FSesionBD = TmspStrgyVarGlobales.GetInstancia().GetSesion("Empresa");
             ArticuloCompras = AArticuloCompras;
         }
 

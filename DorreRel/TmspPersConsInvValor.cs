@@ -38,7 +38,7 @@ namespace DorreRel
         {
             TmspConsInvValor vConsInvValor;
 
-            vConsInvValor = (TmspConsInvValor)FPersValorSerializado.Recuperar<TmspConsInvValor>();
+            vConsInvValor = FPersValorSerializado.Recuperar<TmspConsInvValor>();
 
             return vConsInvValor;
         }

@@ -41,7 +41,7 @@ namespace DorreRel
         {
             TmspConsInvValorAnio vConsInvValorAnio;
 
-            vConsInvValorAnio = (TmspConsInvValorAnio)FPersValorSerializado.Recuperar<TmspConsInvValorAnio>();
+            vConsInvValorAnio = FPersValorSerializado.Recuperar<TmspConsInvValorAnio>();
 
             return vConsInvValorAnio;
         }
@@ -107,7 +107,7 @@ namespace DorreRel
             AConsInvValorAnio.TblTotales = ATablaTotales;
 
             //Cálculo de porcentaje antes de eliminar meses que no han sucedido
-            DateTime vFecha = (DateTime)AConsInvValorAnio.FechaFinalPeriodoActual;
+            DateTime vFecha = AConsInvValorAnio.FechaFinalPeriodoActual;
             int vMesActual = vFecha.Month;
 
             for (int i = 11; i >= 0; i--)

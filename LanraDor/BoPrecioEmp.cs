@@ -110,7 +110,7 @@ namespace LanraDor
 				StringBuilder lMensaje = new StringBuilder();
 				lMensaje.Append("No es posible leer el precio de empresa.");
 				lMensaje.AppendLine();
-				lMensaje.Append(((System.Exception)AException).Message);
+				lMensaje.Append(AException.Message);
 				AException.MessageBrilalin = lMensaje.ToString();
 			}
 		}

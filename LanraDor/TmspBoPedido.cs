@@ -617,7 +617,7 @@ namespace LanraDor
             lPreferencias.Recuperar(false);
             if (lPreferencias.VerificarLimiteCredito && Cliente.LimiteCredito > decimal.Zero)
             {
-                decimal lSaldoCliente = ((TmspBoResumenDeActividades)Cliente.ResumenDeActividades).ClienteSaldo;
+                decimal lSaldoCliente = Cliente.ResumenDeActividades.ClienteSaldo;
 
                 // Se calcula el importe por acreditar del cliente. Ventas incluye dentro del importe de saldos en una divisa distinta por acreditar.
                 TmspClienteSaldoPorAcreditar lCxCPorAcreditar = new TmspClienteSaldoPorAcreditar();

@@ -47,7 +47,7 @@ namespace ObdeBex
             FCliente = ACliente;
 
             FPreferEmpresa = new TmspBoPreferenciasEmpresa();
-            ((TmspObjetoDeNegocio)FPreferEmpresa).Recuperar(false);
+            FPreferEmpresa.Recuperar(false);
 
             TotalAnticipo = 0;
         }
@@ -57,7 +57,7 @@ namespace ObdeBex
             FCliente = ACliente;
 
             FPreferEmpresa = new TmspBoPreferenciasEmpresa(ASesion);
-            ((TmspObjetoDeNegocio)FPreferEmpresa).Recuperar(false);
+            FPreferEmpresa.Recuperar(false);
 
             TotalAnticipo = 0;
         }

@@ -106,7 +106,7 @@ namespace ObdeBex
                     FBOCliente.Nombre = lTabla.Rows[0]["NOMBRE"].ToString();
                     FBOCliente.LimiteCredito = TmspOpcion.OpcStrToDecimal(lTabla.Rows[0]["LIMITE_CREDITO"].ToString());
                     FBOCliente.SaldoCliente = TmspOpcion.OpcStrToDecimal(lTabla.Rows[0]["SALDO_CLIENTE"].ToString());
-                    ((TmspObjetoDeNegocio)FBOCliente.Moneda).Id = TmspOpcion.OpcStrToInt(lTabla.Rows[0]["MONEDA_ID"].ToString());
+                    FBOCliente.Moneda.Id = TmspOpcion.OpcStrToInt(lTabla.Rows[0]["MONEDA_ID"].ToString());
                     FBOCliente.TipoId = TmspOpcion.OpcStrToInt(lTabla.Rows[0]["TIPO_CLIENTE_ID"].ToString());
                     FBOCliente.ZonaId = TmspOpcion.OpcStrToInt(lTabla.Rows[0]["ZONA_CLIENTE_ID"].ToString());
                     FBOCliente.RetieneImpuestos = TmspOpcion.OpcStrToBool(lTabla.Rows[0]["RETIENE_IMPUESTOS"].ToString());

@@ -235,7 +235,7 @@ namespace ObdeBex
             string vEsCobroPorDepositar = string.Empty;
 
             TmspBoPreferenciasEmpresa boPreferencias = new TmspBoPreferenciasEmpresa();
-            ((TmspObjetoDeNegocio)boPreferencias).Recuperar(false);
+            boPreferencias.Recuperar(false);
             boPreferencias.SetConceptoCobro();
 
             TmspBoPreferenciasCc boPreferenciasCc = new TmspBoPreferenciasCc();
@@ -914,7 +914,7 @@ namespace ObdeBex
             StringBuilder sb = new StringBuilder();
 
             TmspBoDatosEmpresa vDatosEmpresa = new TmspBoDatosEmpresa();
-            ((TmspObjetoDeNegocio)vDatosEmpresa).Recuperar(false);
+            vDatosEmpresa.Recuperar(false);
 
             using (StreamWriter outfile = new StreamWriter(AFilePath, false, System.Text.Encoding.ASCII))
             {

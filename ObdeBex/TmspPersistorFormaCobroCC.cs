@@ -82,7 +82,7 @@ namespace ObdeBex
 					FBOFormaCobroCC.DiasTransito = TmspOpcion.OpcStrToInt(vDataReader["DIAS_TRANSITO"].ToString());
 					FBOFormaCobroCC.EsPredet = TmspOpcion.OpcStrToBool(vDataReader["ES_PREDET"].ToString());
 					FBOFormaCobroCC.ManejoRefer = TmspOpcion.OpcStrToBool(vDataReader["MANEJO_REFER"].ToString());
-					((TmspObjetoDeNegocio)FBOFormaCobroCC.Moneda).Id = TmspOpcion.OpcStrToInt(vDataReader["MONEDA_ID"].ToString());
+					FBOFormaCobroCC.Moneda.Id = TmspOpcion.OpcStrToInt(vDataReader["MONEDA_ID"].ToString());
 					FBOFormaCobroCC.ReferObligatoria = TmspOpcion.OpcStrToBool(vDataReader["REFER_OBLIGATORIA"].ToString());
 					FBOFormaCobroCC.RegistrarInfoBancaria = TmspOpcion.OpcStrToBool(vDataReader["REGISTRA_INFO_BAN"].ToString());
 					FBOFormaCobroCC.EsNuevo = false;

@@ -649,7 +649,7 @@ namespace WelreRia
                 Decimal AImporteTotal = 0;
                 for (int i = 0; i < ACliente.GetPlazos(Int32.Parse(ACargoId)).Count; i++)
                 {
-                    TmspPlazoSaldo APlazo = (TmspPlazoSaldo)ACliente.GetPlazos(Int32.Parse(ACargoId))[i];
+                    TmspPlazoSaldo APlazo = ACliente.GetPlazos(Int32.Parse(ACargoId))[i];
                     AImporteTotal += APlazo.Saldo;
                 }
 
@@ -752,7 +752,7 @@ namespace WelreRia
                     APreviousPage = decimal.Truncate(APreviousPage) + 1;
                 }
 
-                decimal ALastPage = ((decimal)ADataPager.TotalRowCount / decimal.Parse(ADataPager.PageSize.ToString(System.Globalization.CultureInfo.CurrentCulture))) / 5;
+                decimal ALastPage = (ADataPager.TotalRowCount / decimal.Parse(ADataPager.PageSize.ToString(System.Globalization.CultureInfo.CurrentCulture))) / 5;
                 if (ALastPage > decimal.Truncate(ALastPage))
                 {
                     ALastPage = decimal.Truncate(ALastPage) + 1;

@@ -738,7 +738,7 @@ namespace WelreRia
             lstvwPartidas.DataKeyNames = new string[] { "NombreConcepto", "FolioSinFormato", "CargoId" };
 
             DateTime lFechaAplicacion;
-            if(((TmspObjetoDeNegocio)lBoCobro).EsNuevo)
+            if(lBoCobro.EsNuevo)
             {
                 lFechaAplicacion = lBoCobro.Fecha.AddDays(double.Parse(lBoCobro.FormaCobroCC.DiasTransito.ToString(System.Globalization.CultureInfo.CurrentCulture)));
                 this.txtbxAplicacion.Text = (lFechaAplicacion).ToString("dd/MM/yyyy");
@@ -1247,7 +1247,7 @@ namespace WelreRia
 
         protected void lstvwPartidas_PagePropertiesChanging(object sender, PagePropertiesChangingEventArgs e)
         {
-            this.GuardarPaginaActual((int)((e.StartRowIndex / e.MaximumRows) + 1));
+            this.GuardarPaginaActual((e.StartRowIndex / e.MaximumRows) + 1);
         }
 
         private void GuardarPaginaActual(int APaginaActual)
@@ -1590,7 +1590,7 @@ namespace WelreRia
         protected override void CancelarEdicionDocumento()
         {
             this.CargarDatosEnPantalla();
-            if (((TmspObjetoDeNegocio)((TmspBoCobro)this.Session["Bo"])).EsNuevo
+            if (((TmspBoCobro)this.Session["Bo"]).EsNuevo
                 && Session["CapturandoNuevaVisita"] != null && (bool)Session["CapturandoNuevaVisita"])
             {
                 Response.Redirect("TmspPageVisita.aspx?Modo=edicion&LeerBd=false");

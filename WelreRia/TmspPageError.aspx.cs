@@ -69,7 +69,7 @@ namespace WelreRia {
         /// </summary>
         /// <returns>View for the login page.</returns>
         protected override ImspVistaError GetView() {
-            return (ImspVistaError) usrctrlError;
+            return usrctrlError;
         }
         # endregion
     }

@@ -165,7 +165,7 @@ namespace CyteMex.Pages
 		private void usrctrlBuscador_EvntElementoSeleccionado(object sender, EventArgs e)
 		{
 			var LEvntArgs = (TmspEventArgs)e;
-			ElementoBusquedaSeleccionado(((List<object>)LEvntArgs.Datos)[0].ToString());
+			ElementoBusquedaSeleccionado(LEvntArgs.Datos[0].ToString());
 		}
 
 		protected virtual void ElementoBusquedaSeleccionado(string AId)
@@ -198,7 +198,7 @@ namespace CyteMex.Pages
 		private void usrctrlBuscador_EvntHayErrorEnBusqueda(object sender, EventArgs e)
 		{
 			var LEvntArgs = (TmspEventArgs)e;
-			TmspMensajesWeb.Error(LabelMensajes, ((List<object>)LEvntArgs.Datos)[0].ToString());
+			TmspMensajesWeb.Error(LabelMensajes, LEvntArgs.Datos[0].ToString());
 		}
 
 		protected virtual void CfgUserCtrlSinPersistenciaEvntAdicionalesHook()

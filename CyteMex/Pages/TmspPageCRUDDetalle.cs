@@ -200,7 +200,7 @@ namespace CyteMex.Pages
         void usrctrlBuscador_EvntElementoSeleccionado(object sender, System.EventArgs e)
         {
             TmspEventArgs TmspE = (TmspEventArgs)e;
-            ElementoBusquedaSeleccionado((List<Object>)TmspE.Datos);
+            ElementoBusquedaSeleccionado(TmspE.Datos);
         }
 
         /// <summary>
@@ -241,7 +241,7 @@ namespace CyteMex.Pages
         void usrctrlBuscador_EvntHayErrorEnBusqueda(object sender, System.EventArgs e)
         {
             TmspEventArgs TmspE = (TmspEventArgs)e;
-            TmspMensajesWeb.Error(LabelMensajes, ((List<Object>)TmspE.Datos)[0].ToString());
+            TmspMensajesWeb.Error(LabelMensajes, TmspE.Datos[0].ToString());
         }
 
         /// <summary>

@@ -54,7 +54,7 @@ namespace CyteMex.Pages
 
         protected override void SetParamsMasterPage()
         {
-            string NombreApp = (string)ConfigurationManager.AppSettings["NombreApp"];
+            string NombreApp = ConfigurationManager.AppSettings["NombreApp"];
 
             FMostrarBotonNav = false;
             FTextoBotonNav = string.Empty;

@@ -283,13 +283,13 @@ namespace ApisMicrosip
                     "@ALMACEN, @MONEDA, @TIPO_CAMBIO, @TIPO_DSCTO, @DSCTO_PCTJE, @DSCTO_IMPORTE, @ESTATUS, @ORDEN_COMPRA, @FECHA_ENTREGA, @DESCRIPCION, " +
                     "@VENDEDOR, @SUSTITUIDO, @SUSTITUTO, CURRENT_USER, @DIR_CLI)",
                     "@ID", FPedido.DoctoId, "@TIPO", FPedido.TipoDocto, "@ESTATUS", FPedido.TipoDocto == "F" ? "N" : "P",
-                    "@DIR_CLI", FPedido.DirCliId == 0 ? (object)null : FPedido.DirCliId, "@FOLIO", FPedido.Folio, "@FECHA", FPedido.Fecha, "@CLIENTE", FPedido.ClienteId,
+                    "@DIR_CLI", FPedido.DirCliId == 0 ? null : FPedido.DirCliId, "@FOLIO", FPedido.Folio, "@FECHA", FPedido.Fecha, "@CLIENTE", FPedido.ClienteId,
                     "@ALMACEN", FPedido.AlmacenId, "@MONEDA", FPedido.MonedaId, "@TIPO_CAMBIO", FPedido.TipoCambio, "@TIPO_DSCTO", FPedido.TipoDscto,
                     "@DSCTO_PCTJE", FPedido.TipoDscto == "P" ? FPedido.Dscto : 0m, "@DSCTO_IMPORTE", FPedido.TipoDscto == "I" ? FPedido.Dscto : 0m,
                     "@ORDEN_COMPRA", FPedido.OrdenCompra, "@FECHA_ENTREGA", FPedido.FechaEntrega, "@DESCRIPCION", FPedido.Descripcion,
-                    "@VENDEDOR", FPedido.VendedorId == 0 ? (object)null : FPedido.VendedorId,
-                    "@SUSTITUIDO", FPedido.ImpuestoSustituidoId == 0 ? (object)null : FPedido.ImpuestoSustituidoId,
-                    "@SUSTITUTO", FPedido.ImpuestoSustitutoId == 0 ? (object)null : FPedido.ImpuestoSustitutoId).ExecuteNonQuery();
+                    "@VENDEDOR", FPedido.VendedorId == 0 ? null : FPedido.VendedorId,
+                    "@SUSTITUIDO", FPedido.ImpuestoSustituidoId == 0 ? null : FPedido.ImpuestoSustituidoId,
+                    "@SUSTITUTO", FPedido.ImpuestoSustitutoId == 0 ? null : FPedido.ImpuestoSustitutoId).ExecuteNonQuery();
 
                 int lPosicion = 1;
                 foreach (TRenglon lRenglon in FPedido.Renglones)

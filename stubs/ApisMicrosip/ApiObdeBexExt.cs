@@ -253,7 +253,7 @@ namespace ApisMicrosip
                     "@FECHA_APLICACION", DateTime.ParseExact(Texto(lParametros, "FECHA_APLICACION") == "" ? FCredito.Fecha.ToString("dd/MM/yyyy") : Texto(lParametros, "FECHA_APLICACION"), "dd/MM/yyyy", CultureInfo.InvariantCulture),
                     "@CLIENTE", FCredito.ClienteId, "@TIPO_CAMBIO", FCredito.TipoCambio,
                     "@ESTATUS", Texto(lParametros, "ES_COBRO_POR_DEPOSITAR") == "S" ? "P" : "N", "@DESCRIPCION", FCredito.Descripcion,
-                    "@COBRADOR", FCredito.CobradorId == 0 ? (object)null : FCredito.CobradorId, "@CUENTA_BAN", lCuentaBanId == 0 ? (object)null : lCuentaBanId,
+                    "@COBRADOR", FCredito.CobradorId == 0 ? null : FCredito.CobradorId, "@CUENTA_BAN", lCuentaBanId == 0 ? null : lCuentaBanId,
                     "@SUCURSAL", Entero(lParametros, "SUCURSAL_ID"),
                     "@IMPORTE_COBRO", decimal.Parse(Texto(lParametros, "IMPORTE_COBRO") == "" ? "0" : Texto(lParametros, "IMPORTE_COBRO"), CultureInfo.InvariantCulture)).ExecuteNonQuery();
 
