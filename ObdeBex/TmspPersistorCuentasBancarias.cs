@@ -195,7 +195,7 @@ namespace ObdeBex
 			aCuentaBancaria.TipoCtaBanId = aData["TIPO_CTABAN_ID"] == DBNull.Value ? 0 : Convert.ToInt32(aData["TIPO_CTABAN_ID"]);
 			aCuentaBancaria.MonedaId = aData["MONEDA_ID"] == DBNull.Value ? 0 : Convert.ToInt32(aData["MONEDA_ID"]);
 			aCuentaBancaria.Conciliar = aData["CONCILIAR"] == DBNull.Value ? false : Convert.ToString(aData["CONCILIAR"]) == "S";
-			aCuentaBancaria.MonedaId = aData["DIGITOS_CONCI"] == DBNull.Value ? 0 : Convert.ToInt32(aData["DIGITOS_CONCI"]);
+			aCuentaBancaria.DigitosConci = aData["DIGITOS_CONCI"] == DBNull.Value ? 0 : Convert.ToInt32(aData["DIGITOS_CONCI"]);
 			aCuentaBancaria.FechaIniConci = aData["FECHA_INI_CONCI"] == DBNull.Value ? DateTime.MinValue : Convert.ToDateTime(aData["FECHA_INI_CONCI"]);
 			aCuentaBancaria.FechaUltConci = aData["FECHA_ULT_CONCI"] == DBNull.Value ? DateTime.MinValue : Convert.ToDateTime(aData["FECHA_ULT_CONCI"]);
 			aCuentaBancaria.CuentaContable = aData["CUENTA_CONTABLE"] == DBNull.Value ? string.Empty : Convert.ToString(aData["CUENTA_CONTABLE"]);
@@ -223,7 +223,7 @@ namespace ObdeBex
 			aCuentaBancaria.TipoCtaBanId = aDataRow["TIPO_CTABAN_ID"] == DBNull.Value ? 0 : Convert.ToInt32(aDataRow["TIPO_CTABAN_ID"]);
 			aCuentaBancaria.MonedaId = aDataRow["MONEDA_ID"] == DBNull.Value ? 0 : Convert.ToInt32(aDataRow["MONEDA_ID"]);
 			aCuentaBancaria.Conciliar = aDataRow["CONCILIAR"] == DBNull.Value ? false : Convert.ToString(aDataRow["CONCILIAR"]) == "S";
-			aCuentaBancaria.MonedaId = aDataRow["DIGITOS_CONCI"] == DBNull.Value ? 0 : Convert.ToInt32(aDataRow["DIGITOS_CONCI"]);
+			aCuentaBancaria.DigitosConci = aDataRow["DIGITOS_CONCI"] == DBNull.Value ? 0 : Convert.ToInt32(aDataRow["DIGITOS_CONCI"]);
 			aCuentaBancaria.FechaIniConci = aDataRow["FECHA_INI_CONCI"] == DBNull.Value ? DateTime.MinValue : Convert.ToDateTime(aDataRow["FECHA_INI_CONCI"]);
 			aCuentaBancaria.FechaUltConci = aDataRow["FECHA_ULT_CONCI"] == DBNull.Value ? DateTime.MinValue : Convert.ToDateTime(aDataRow["FECHA_ULT_CONCI"]);
 			aCuentaBancaria.CuentaContable = aDataRow["CUENTA_CONTABLE"] == DBNull.Value ? string.Empty : Convert.ToString(aDataRow["CUENTA_CONTABLE"]);
