@@ -25,11 +25,11 @@ namespace ObdeBex
             {
                 throw new TmspException("El cliente no ha sido asignado", 0, "TmspListaCobrosXLiberar");
             }
+            FCobrosXLiberar = null;
             if (Cliente.EsClienteNuevo)
             {
                 return;
             }
-            FCobrosXLiberar = null;
             FPersistor.ObtenerCobrosXLiberar(Cliente, ref FCobrosXLiberar);
         }
     }
