@@ -343,9 +343,10 @@ namespace ObdeBex
                     vCodigoRetorno = ApiObdeBexExt.GetDoctoCCId(ref vDoctoCcId);
                     ChecarErrorMsp(vCodigoRetorno, "cc", null);
 
+                    //El original se cancela para liberar el saldo de sus cargos; se elimina ya aplicado el nuevo
                     if (FBoCobro.EsNuevo == false)
                     {
-                        Eliminar();
+                        Cancelar();
                     }
 
                     //Partidas
@@ -411,12 +412,28 @@ namespace ObdeBex
 					    ChecarErrorMsp(vCodigoRetorno, "ba", null);
 					}
 
+					//Reactivar el original
+					if (FBoCobro.EsNuevo == false)
+					{
+					    FSesionBD.SetTransactionType(TmspCommon.TmspTransactionType.ttRead, false);
+					    FSesionBD.StartTransaction(this);
+					    FSesionBD.SetQuery("UPDATE DOCTOS_CC SET CANCELADO = 'N' WHERE DOCTO_CC_ID = @DOCTO_CC_ID");
+					    FSesionBD.SetQueryParamAsId("DOCTO_CC_ID", FBoCobro.Id);
+					    FSesionBD.EjecutarQueryUpdate();
+					    FSesionBD.CommitTransaction(this);
+					}
+
 					bool vEsErrorDeNegocio;
 					String vMensaje = TmspApiObdeBexMensajes.MapearErrorApi(e.Message, FNumPartida, vCobroPartida, out vEsErrorDeNegocio);
 					if (vEsErrorDeNegocio)
 						throw new TmspException(vMensaje, vCodigoRetornoInicialExc, "TmspPersistorCobro");
 					else
 						throw new Exception(vMensaje, e);
+                }
+
+                if (FBoCobro.EsNuevo == false)
+                {
+                    Eliminar();
                 }
                 
                 //Actualizar folio

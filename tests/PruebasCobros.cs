@@ -60,8 +60,8 @@ namespace WelreRia.Tests
             lNav.Pulsar(Regex.Match(lNav.Texto, @"\d\d/[^/\s]+/\d\d(?!\d)").Value);
             Assert.Contains("Cobro aplicado", lNav.Texto);
             Assert.Contains("Importe $250.00 US$ Descuento 3.06 Referencia TR-1", lNav.Texto);
-            Assert.Matches(@"Venta VT105 \S+ 100\.00 100\.00 Venta VT104", lNav.Texto);
-            Assert.Matches(@"Venta VT104 \S+ 200\.00 150\.00 Por acreditar 0\.00", lNav.Texto);
+            Assert.Matches(@"Venta VT105 \S+ 0\.00 100\.00 Venta VT104", lNav.Texto);
+            Assert.Matches(@"Venta VT104 \S+ 46\.94 150\.00 Por acreditar 0\.00", lNav.Texto);
             Assert.Matches(@"Enviado por correo el \S+ \S+ a compras@papeleriasur\.mx", lNav.Texto);
         }
 
@@ -90,6 +90,42 @@ namespace WelreRia.Tests
             Assert.Equal("TmspPageVisita.aspx", lNav.Pagina);
             Assert.DoesNotContain("Documentos", lNav.Texto);
             Assert.Contains("Saldo actual $750.00", lNav.Texto);
+        }
+
+        [Fact]
+        public void Cobro_ModificadoQueElApiRechaza_ConservaElOriginal()
+        {
+            //Farmacia del Centro: un cobro de 100.00 al VT103 (750.00) se abre para modificarlo
+            Navegador lNav = Navegador.EnNuevaVisita(2);
+            lNav.PulsarControl("lnkbtnNuevoCobro");
+            lNav.PulsarControl("lnkbtnLiqXAntiguedad", "txtbxImporte", "100");
+            lNav.PulsarControl("lnkbtnGuardar", "txtbxImporte", "100");
+            lNav.Pulsar("Cobro");
+            lNav.PulsarControl("lnkbtnModificar");
+            //Saldo para este cobro: los 650.00 que quedan más sus 100.00
+            Assert.Matches(@"Venta VT103 \S+ 750\.00", lNav.Texto);
+
+            //Mientras, otro cobro liquida los 650.00
+            Navegador lOtro = Navegador.EnNuevaVisita(2);
+            lOtro.PulsarControl("lnkbtnNuevoCobro");
+            lOtro.PulsarControl("lnkbtnLiqXAntiguedad", "txtbxImporte", "650");
+            lOtro.PulsarControl("lnkbtnGuardar", "txtbxImporte", "650");
+            Assert.Contains("Saldo actual $0.00", lOtro.Texto);
+
+            //A 150.00 ya no cabe: el Api lo rechaza y el cobro de 100.00 sigue aplicado
+            lNav.PulsarControl("lnkbtnLiqXAntiguedad", "txtbxImporte", "150");
+            lNav.PulsarControl("lnkbtnGuardar", "txtbxImporte", "150");
+            Assert.Contains("El monto acreditado en el renglón 1 es mayor que el saldo del cargo.", lNav.Texto);
+            Navegador lConsulta = new Navegador();
+            lConsulta.IniciarSesion("AGENTE1", Navegador.Contrasena);
+            lConsulta.Abrir("TmspPageCliente.aspx?Id=2&LeerBd=true&Modo=browse");
+            Assert.Contains("Saldo actual $0.00", lConsulta.Texto);
+
+            lNav.PulsarControl("lnkbtnCancelarEdicion");
+            lNav.Pulsar("Cancelar documento");
+            lOtro.Pulsar("Cobro");
+            lOtro.Pulsar("Cancelar documento");
+            Assert.Contains("Saldo actual $750.00", lOtro.Texto);
         }
 
         [Fact]
